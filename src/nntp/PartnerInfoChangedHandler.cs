@@ -1,0 +1,7 @@
+namespace NntpApp.nntp
+{
+	/// <summary>
+	/// Raised with no arguments; handlers reread partner info themselves.
+	/// </summary>
+	public delegate void PartnerInfoChangedHandler();
+}

@@ -9,7 +9,6 @@ using NntpApp.util;
 using NntpApp.nntp.zalrador;
 using NntpApp.util.layout;
 
-using Message = NntpApp.nntp.Message;
 
 
 namespace NntpApp.forms

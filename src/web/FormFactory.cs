@@ -9,7 +9,6 @@ using NntpApp.nntp.rar;
 using NntpApp.par;
 using NntpApp.nntp.verify;
 using NntpApp.nntp.bookmark;
-using NntpApp.nntp.zalrador.threadanalyser;
 
 namespace NntpApp.web
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using NntpApp.db;
 using NntpApp.nntp;
 using NntpApp.nntp.verify;
 

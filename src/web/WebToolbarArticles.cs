@@ -1,4 +1,3 @@
-using NntpApp.db;
 using NntpApp.util;
 using NntpApp.nntp;
 

@@ -4,7 +4,6 @@ using System.Threading;
 using obnetro.httpd;
 
 using NntpApp.util;
-using NntpApp.conf;
 using NntpApp.nntp;
 using NntpApp.task;
 

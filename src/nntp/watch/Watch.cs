@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using System.Windows.Forms;
 using NntpApp.util;
-using NntpApp.util.encode;
 
 namespace NntpApp.nntp.watch
 {

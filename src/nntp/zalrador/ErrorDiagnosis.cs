@@ -229,7 +229,7 @@ namespace NntpApp.nntp.zalrador {
         }
 
         private void TestConfig() {
-            if (AppConfig.Instance.ProxyConfig.ProxyType != ProxyType.None) {
+            if (AppConfig.Instance.ProxyConfig.ProxyType != ProxyType.NoProxy) {
                 AddMsg(ErrorType.Info, resources["info_proxyserver", AppConfig.Instance.ProxyConfig.ProxyServer]);
             }
             if (AppEvents.IsPaused) {

@@ -217,7 +217,7 @@ namespace NntpApp.nntp.zalrador {
 				return Images.BulletRed;
 			if(errorType == ErrorType.Info)
 				return Images.BulletBlue;
-			if(errorType == ErrorType.OK)
+			if(errorType == ErrorType.Success)
 				return Images.BulletGreen;
 			if(errorType == ErrorType.Warning)
 				return Images.BulletYellow;

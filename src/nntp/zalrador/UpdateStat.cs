@@ -1,5 +1,4 @@
 using System;
-using NntpApp.nntp.http;
 using System.Xml.Serialization;
 
 namespace NntpApp.nntp.zalrador

@@ -102,7 +102,7 @@ namespace NntpApp.nntp.zalrador
             // continues.
             for (int retry = 0; retry < 3; retry++)
             {
-                using (RpcClient rpcClient = new RpcClient(AppConfig.Instance.IsAccountConfigured() ? RpcClient.ServerType.Authenticated : RpcClient.ServerType.MainAnon))
+                using (RpcClient rpcClient = new RpcClient(AppConfig.Instance.IsAccountConfigured() ? RpcClient.ServerType.Search : RpcClient.ServerType.SearchAnonymous))
                 {
                     try
                     {
@@ -178,7 +178,7 @@ namespace NntpApp.nntp.zalrador
                 {
                     try
                     {
-                        using (RpcClient rpcClient = new RpcClient(AppConfig.Instance.IsAccountConfigured() ? RpcClient.ServerType.Authenticated : RpcClient.ServerType.MainAnon))
+                        using (RpcClient rpcClient = new RpcClient(AppConfig.Instance.IsAccountConfigured() ? RpcClient.ServerType.Search : RpcClient.ServerType.SearchAnonymous))
                         {
                             // prefetch in chunks :)
                             while (fetchParts.Count > 0)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 
-using NntpApp.dataset;
 using NntpApp.forms;
 using NntpApp.util;
 

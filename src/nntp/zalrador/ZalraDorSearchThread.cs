@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using NntpApp.util;
-using NntpApp.ui;
 using System.Windows.Forms;
-using NntpApp.yenc;
 using System.Security.Cryptography;
 
 namespace NntpApp.nntp.zalrador {

@@ -1,0 +1,57 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using NntpApp.forms;
+using NntpApp.nntp;
+
+namespace NntpApp
+{
+	public static class Program
+	{
+		/// <summary>
+		/// Folder of config.txt and log.txt: the environment variable ZALRADOR_HOME, else
+		/// ZalraDor in the user's application data folder.
+		/// </summary>
+		public static string CfgPath = GetCfgPath();
+
+		public static bool IsAdmin;
+		public static bool IsChatAdmin;
+
+		/// <summary>
+		/// The account may rename threads.
+		/// </summary>
+		public static bool RenameAllowed;
+
+		[STAThread]
+		public static void Main() {
+			Application.EnableVisualStyles();
+			Application.Run(new ZalraDor());
+		}
+
+		private static string GetCfgPath() {
+			string path = Environment.GetEnvironmentVariable("ZALRADOR_HOME");
+			if (string.IsNullOrEmpty(path))
+				path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ZalraDor");
+			Directory.CreateDirectory(path);
+			return path;
+		}
+
+		/// <summary>
+		/// Sets the admin flags from the account mode the server sends: "admin" is an admin and
+		/// chat admin, "freezone_admin" a chat admin, anything else ("user") neither.
+		/// </summary>
+		public static void SetAdminPermissions(string mode) {
+			IsAdmin = mode == "admin";
+			IsChatAdmin = IsAdmin || mode == "freezone_admin";
+		}
+
+		/// <summary>
+		/// Gives the current thread the culture of Settings.Language.
+		/// </summary>
+		public static void SetLanguage() {
+			Thread.CurrentThread.CurrentUICulture = new CultureInfo(Settings.Language);
+		}
+	}
+}

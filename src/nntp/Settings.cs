@@ -1,0 +1,26 @@
+namespace NntpApp.nntp
+{
+	/// <summary>
+	/// Program-wide settings of this run.
+	/// </summary>
+	public static class Settings
+	{
+		/// <summary>
+		/// Reseller the program is branded for; null for none.
+		/// </summary>
+		public static string PartnerID = null;
+		public static string PartnerType = "";
+		public static long ChatRoomID = 0;
+
+		/// <summary>
+		/// Language code of the user interface, e.g. "en" or "de" (config key Language).
+		/// </summary>
+		public static string Language {
+			get { return AppConfig.Instance.GetString("Language", "en"); }
+		}
+
+		public static bool IsLanguageGerman {
+			get { return Language.StartsWith("de"); }
+		}
+	}
+}

@@ -1,0 +1,42 @@
+using NntpApp.util;
+
+namespace NntpApp.nntp.chat {
+	/// <summary>
+	/// One chat line. The fields after RoomID are filled only for the message type they name.
+	/// </summary>
+	public class ChatMessage {
+		/// <summary>
+		/// Travels as an Int on the wire.
+		/// </summary>
+		public enum MessageTypeEnum {
+			Message, UserList, BanVote, Comment, RenameFilegroup, PingPong
+		}
+
+		public MessageTypeEnum MessageType;
+		public string Message;
+		public string User;
+		public bool UserIsAdmin;
+		public long RoomID;
+		public bool IsColor;
+		public XColor Color;
+		public Set<string> SpamLinks;
+
+		public ChatUser[] UserList;
+
+		public long VoteID;
+		public string VoteBanUser;
+		public int VoteTime;
+		public ChatMessage[] VoteMessageHistory;
+
+		public long CommentThreadID;
+		public string CommentThreadTitle;
+		public string CommentUser;
+		public int CommentRating;
+		public string CommentText;
+		public Filegroup CommentThread;
+
+		public Map<string, Filegroup> LinkToThread;
+
+		public Filegroup RenameFilegroup;
+	}
+}

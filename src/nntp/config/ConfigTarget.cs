@@ -1,0 +1,10 @@
+namespace NntpApp.nntp.config
+{
+	/// <summary>
+	/// The settings page that ConfigForm opens.
+	/// </summary>
+	public enum ConfigTarget
+	{
+		Nickname
+	}
+}

@@ -1,0 +1,50 @@
+using System.IO;
+
+namespace NntpApp.util
+{
+	/// <summary>
+	/// Passes every call through to the wrapped stream; subclasses change single calls.
+	/// </summary>
+	public class AdapterStream : Stream
+	{
+		protected Stream inner;
+
+		public AdapterStream(Stream inner) {
+			this.inner = inner;
+		}
+
+		public override bool CanRead { get { return inner.CanRead; } }
+		public override bool CanSeek { get { return inner.CanSeek; } }
+		public override bool CanWrite { get { return inner.CanWrite; } }
+		public override long Length { get { return inner.Length; } }
+
+		public override long Position {
+			get { return inner.Position; }
+			set { inner.Position = value; }
+		}
+
+		public override void Flush() {
+			inner.Flush();
+		}
+
+		public override int Read(byte[] buffer, int offset, int count) {
+			return inner.Read(buffer, offset, count);
+		}
+
+		public override void Write(byte[] buffer, int offset, int count) {
+			inner.Write(buffer, offset, count);
+		}
+
+		public override long Seek(long offset, SeekOrigin origin) {
+			return inner.Seek(offset, origin);
+		}
+
+		public override void SetLength(long value) {
+			inner.SetLength(value);
+		}
+
+		public override void Close() {
+			inner.Close();
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace NntpApp.util
+{
+	/// <summary>
+	/// Unordered collection without duplicates; Add returns false for an item already present.
+	/// </summary>
+	public class Set<T> : HashSet<T>
+	{
+	}
+}

@@ -1,0 +1,30 @@
+namespace NntpApp.util
+{
+	public static class StringUtil
+	{
+		/// <summary>
+		/// True for null or "".
+		/// </summary>
+		public static bool IsEmpty(this string s) {
+			return s == null || s.Length == 0;
+		}
+
+		public static bool IsNotEmpty(string s) {
+			return !IsEmpty(s);
+		}
+
+		/// <summary>
+		/// The number in s, or defaultValue when s is not an int.
+		/// </summary>
+		public static int ToInt(string s, int defaultValue) {
+			int value;
+			if (int.TryParse(s, out value))
+				return value;
+			return defaultValue;
+		}
+
+		public static string Merge(string[] parts, string separator) {
+			return string.Join(separator, parts);
+		}
+	}
+}

@@ -56,7 +56,7 @@ namespace NntpApp.nntp
 		/// <summary>
 		/// A null value removes the key.
 		/// </summary>
-		private void SetString(string key, string value) {
+		public void SetString(string key, string value) {
 			lock (values) {
 				if (value == null)
 					values.Remove(key);

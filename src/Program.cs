@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows.Forms;
 using NntpApp.forms;
 using NntpApp.nntp;
+using NntpApp.nntp.zalrador;
 
 namespace NntpApp
 {
@@ -27,6 +28,8 @@ namespace NntpApp
 		[STAThread]
 		public static void Main() {
 			Application.EnableVisualStyles();
+			DownloadHistory.Instance.Init();
+			ZalraDorStatus.Instance.Init();
 			Application.Run(new ZalraDor());
 		}
 

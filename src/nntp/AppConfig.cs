@@ -56,7 +56,7 @@ namespace NntpApp.nntp
 		/// <summary>
 		/// A null value removes the key.
 		/// </summary>
-		private void SetString(string key, string value) {
+		internal void SetString(string key, string value) {
 			lock (values) {
 				if (value == null)
 					values.Remove(key);
@@ -176,6 +176,31 @@ namespace NntpApp.nntp
 
 		public bool GetInstallBetaVersions() {
 			return GetBool("Update.InstallBeta", false);
+		}
+
+		/// <summary>
+		/// The folder downloads are written to: Download.Folder, else Downloads in the config folder.
+		/// </summary>
+		public string GetDownloadFolder() {
+			return GetString("Download.Folder", Path.Combine(Program.CfgPath, "Downloads"));
+		}
+
+		/// <summary>
+		/// The user has switched flatrate on.
+		/// </summary>
+		public bool GetFlatrateActivated() {
+			return GetBool("Flatrate.Activated", false);
+		}
+
+		public bool GetFlatrateOptional() {
+			return GetBool("Flatrate.Optional", false);
+		}
+
+		/// <summary>
+		/// The number of news server connections the user set (Nntp.Connections).
+		/// </summary>
+		public int GetNntpConnections() {
+			return GetInt("Nntp.Connections", 4);
 		}
 
 		/// <summary>

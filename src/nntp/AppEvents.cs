@@ -9,6 +9,44 @@ namespace NntpApp.nntp
 	{
 		public static event FlatrateChangedHandler FlatrateChanged;
 		public static event PartnerInfoChangedHandler PartnerInfoChanged;
+		public static event FileDownloadedHandler FileDownloaded;
+		public static event FailedDownloadHandler FailedDownload;
+		public static event DownloadFolderChangedHandler DownloadFolderChanged;
+		public static event PauseChangedHandler PauseChanged;
+
+		private static volatile bool paused;
+
+		/// <summary>
+		/// Downloads are paused: the transfer queue starts no task and running downloads wait.
+		/// </summary>
+		public static bool IsPaused {
+			get { return paused; }
+		}
+
+		public static void SetPauseDownloads(bool pause) {
+			paused = pause;
+			PauseChangedHandler handler = PauseChanged;
+			if (handler != null)
+				handler(pause);
+		}
+
+		public static void FireFileDownloaded(string path) {
+			FileDownloadedHandler handler = FileDownloaded;
+			if (handler != null)
+				handler(path);
+		}
+
+		public static void FireFailedDownload(task.TaskDownload failed) {
+			FailedDownloadHandler handler = FailedDownload;
+			if (handler != null)
+				handler(failed);
+		}
+
+		public static void FireDownloadFolderChanged() {
+			DownloadFolderChangedHandler handler = DownloadFolderChanged;
+			if (handler != null)
+				handler();
+		}
 
 		public static void FireFlatrateChanged() {
 			FlatrateChangedHandler handler = FlatrateChanged;

@@ -20,6 +20,13 @@ namespace NntpApp.util
 			return t;
 		}
 
+		public static int GetCRC(byte[] data, int offset, int count) {
+			uint crc = 0xFFFFFFFF;
+			for (int i = offset; i < offset + count; i++)
+				crc = table[(crc ^ data[i]) & 0xFF] ^ (crc >> 8);
+			return (int)(crc ^ 0xFFFFFFFF);
+		}
+
 		public static int GetFileCRC(string path) {
 			uint crc = 0xFFFFFFFF;
 			byte[] buffer = new byte[65536];

@@ -30,5 +30,12 @@ namespace NntpApp.nntp.update {
 		public IEnumerable<string> GetLanguages() {
 			return changes.Keys;
 		}
+
+		/// <summary>
+		/// Version is higher than the running program's version.
+		/// </summary>
+		public bool IsNewerThanCurrentVersion {
+			get { return new System.Version(Version) > new System.Version(PlatformSpecific.Instance.GetProgramVersion()); }
+		}
 	}
 }

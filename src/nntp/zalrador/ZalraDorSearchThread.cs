@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using NntpApp.util;
 using System.Windows.Forms;
+using NntpApp.yenc;
 using System.Security.Cryptography;
 
 namespace NntpApp.nntp.zalrador {

@@ -179,6 +179,31 @@ namespace NntpApp.nntp
 		}
 
 		/// <summary>
+		/// The folder downloads are written to: Download.Folder, else Downloads in the config folder.
+		/// </summary>
+		public string GetDownloadFolder() {
+			return GetString("Download.Folder", Path.Combine(Program.CfgPath, "Downloads"));
+		}
+
+		/// <summary>
+		/// The user has switched flatrate on.
+		/// </summary>
+		public bool GetFlatrateActivated() {
+			return GetBool("Flatrate.Activated", false);
+		}
+
+		public bool GetFlatrateOptional() {
+			return GetBool("Flatrate.Optional", false);
+		}
+
+		/// <summary>
+		/// The number of news server connections the user set (Nntp.Connections).
+		/// </summary>
+		public int GetNntpConnections() {
+			return GetInt("Nntp.Connections", 4);
+		}
+
+		/// <summary>
 		/// Hide erotic newsgroups and files.
 		/// </summary>
 		public bool GetFilterErotic() {

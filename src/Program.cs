@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows.Forms;
 using NntpApp.forms;
 using NntpApp.nntp;
+using NntpApp.nntp.zalrador;
 
 namespace NntpApp
 {
@@ -24,9 +25,17 @@ namespace NntpApp
 		/// </summary>
 		public static bool RenameAllowed;
 
+		/// <summary>
+		/// Loads the settings, starts the account check when an account is set up, and runs the
+		/// main window.
+		/// </summary>
 		[STAThread]
 		public static void Main() {
 			Application.EnableVisualStyles();
+			SetLanguage();
+			if (AppConfig.Instance.IsAccountConfigured()) {
+				AccountStatusUpdater updater = AccountStatusUpdater.Instance;
+			}
 			Application.Run(new ZalraDor());
 		}
 

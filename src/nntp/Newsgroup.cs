@@ -1,3 +1,6 @@
+using System;
+using NntpApp.util;
+
 namespace NntpApp.nntp {
 	/// <summary>
 	/// A newsgroup as known locally. Two objects with the same Name are the same group.
@@ -25,6 +28,43 @@ namespace NntpApp.nntp {
 
 		public override int GetHashCode() {
 			return Name == null ? 0 : Name.GetHashCode();
+		}
+
+		/// <summary>
+		/// By name, A to Z.
+		/// </summary>
+		public class SortName : DelegateComparer<Newsgroup> {
+			public override IComparable Get(Newsgroup group) {
+				return group.Name;
+			}
+		}
+
+		/// <summary>
+		/// Most active first.
+		/// </summary>
+		public class SortSize : DelegateComparer<Newsgroup> {
+			public override IComparable Get(Newsgroup group) {
+				return -group.Activity;
+			}
+		}
+
+		/// <summary>
+		/// The groups in the given set first, each part by name.
+		/// </summary>
+		public class SortSubscribedObject : DelegateComparer<Newsgroup> {
+			private Set<Newsgroup> subscribed;
+
+			public SortSubscribedObject(Set<Newsgroup> subscribed) {
+				this.subscribed = subscribed;
+			}
+
+			public override IComparable Get(Newsgroup group) {
+				return subscribed.Contains(group) ? 0 : 1;
+			}
+
+			public override IComparable Get2(Newsgroup group) {
+				return group.Name;
+			}
 		}
 	}
 }

@@ -19,6 +19,12 @@ namespace NntpApp.nntp
 			get { return AppConfig.Instance.GetString("Language", "en"); }
 		}
 
+		/// <summary>
+		/// Send several article requests to a news server without waiting for each answer (the
+		/// provider window's check box; NntpProtocol does not pipeline).
+		/// </summary>
+		public static bool EnablePipelining = false;
+
 		public static bool IsLanguageGerman {
 			get { return Language.StartsWith("de"); }
 		}

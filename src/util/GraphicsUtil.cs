@@ -1,7 +1,17 @@
+using System;
+using System.Drawing;
+
 namespace NntpApp.util
 {
 	public static class GraphicsUtil
 	{
+		/// <summary>
+		/// Width of text in pixels, rounded up.
+		/// </summary>
+		public static int MeasureString(Graphics g, Font font, string text) {
+			return (int)Math.Ceiling(g.MeasureString(text, font).Width);
+		}
+
 		/// <summary>
 		/// Packs a colour as 0xRRGGBB.
 		/// </summary>

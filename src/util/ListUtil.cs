@@ -12,6 +12,10 @@ namespace NntpApp.util
 				yield return list[i];
 		}
 
+		public static bool Contains<T>(T[] array, T item) {
+			return System.Array.IndexOf(array, item) != -1;
+		}
+
 		/// <summary>
 		/// True for null or an empty list.
 		/// </summary>

@@ -7,5 +7,10 @@ namespace NntpApp.util
 	/// </summary>
 	public class Set<T> : HashSet<T>
 	{
+		public Set() {
+		}
+
+		public Set(IEnumerable<T> items) : base(items) {
+		}
 	}
 }

@@ -1,4 +1,5 @@
 using System.Threading;
+using System.Windows.Forms;
 
 namespace NntpApp.util
 {
@@ -12,6 +13,16 @@ namespace NntpApp.util
 			thread.Name = name;
 			thread.IsBackground = true;
 			thread.Start();
+		}
+
+		/// <summary>
+		/// Runs action on the thread of the control's window and returns when it is done.
+		/// </summary>
+		public static void RunInMainThreadWait(Control c, ThreadStart action) {
+			if (c.InvokeRequired)
+				c.Invoke(action);
+			else
+				action();
 		}
 	}
 }

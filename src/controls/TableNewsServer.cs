@@ -1,0 +1,8 @@
+using NntpApp.nntp;
+
+namespace NntpApp.controls
+{
+	public class TableNewsServer : Table<NewsServer>
+	{
+	}
+}

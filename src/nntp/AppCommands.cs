@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using NntpApp.controls;
+using NntpApp.forms;
+using NntpApp.nntp.zalrador;
+using NntpApp.util;
+
+namespace NntpApp.nntp {
+	/// <summary>
+	/// Jobs the windows start in the main window.
+	/// </summary>
+	public static class AppCommands {
+		private const int MaxThreads = 200;
+
+		/// <summary>
+		/// Opens a tab listing the newest threads of the newsgroup, loaded from the service.
+		/// </summary>
+		public static void OpenNewsgroup(string name) {
+			Table<Filegroup> table = new Table<Filegroup>();
+			table.Font = ZalraDor.Instance.Font;
+			Table<Filegroup>.Column col = table.AddColumn("title", "Title", 520);
+			col.AddText(thread => thread.Title);
+			col.CanSort = false;
+			col = table.AddColumn("size", "Size", 90);
+			col.AddTextStyle(thread => NntpUtil.FormatSizeStyle<Filegroup>(thread.Size));
+			col.CanSort = false;
+			col = table.AddColumn("date", "Date", 130);
+			col.AddText(thread => thread.LastDate.ToString("yyyy-MM-dd HH:mm"));
+			col.CanSort = false;
+			ZalraDor.Instance.AddTab(table, name);
+			ZalraDor.Instance.SetTabIcon(table, NntpUtil.GetNewsgroupIcon(new Newsgroup(name)));
+
+			WinUtil.SetBusy(table, true);
+			ThreadUtil.StartThread("OpenNewsgroup", delegate {
+				try {
+					List<Filegroup> threads;
+					using (RpcClient rpc = new RpcClient(RpcClient.ServerType.SearchAnonymous)) {
+						threads = rpc.GetGroupThreads(name, "", 0, MaxThreads, true).Threads;
+					}
+					if (!table.IsDisposed)
+						ThreadUtil.RunInMainThreadWait(table, delegate { table.Items = threads; });
+				} catch (Exception e) {
+					AppLog.Log(e);
+					if (!table.IsDisposed)
+						ThreadUtil.RunInMainThreadWait(table, delegate { MessageBox.Show(table, e.Message, name); });
+				} finally {
+					WinUtil.SetBusy(table, false);
+				}
+			});
+		}
+	}
+}

@@ -193,7 +193,10 @@ namespace NntpApp.util.layout
 
 		protected override void OnMouseMove(MouseEventArgs e) {
 			base.OnMouseMove(e);
-			Cursor = LinkAt(e.Location) != null ? Cursors.Hand : Cursors.Default;
+			if (LinkAt(e.Location) != null)
+				Cursor = Cursors.Hand;
+			else
+				ResetCursor();
 		}
 
 		protected override void OnMouseClick(MouseEventArgs e) {
@@ -205,8 +208,11 @@ namespace NntpApp.util.layout
 
 		protected override void OnKeyDown(KeyEventArgs e) {
 			base.OnKeyDown(e);
-			if (e.Control && e.KeyCode == Keys.C)
-				Clipboard.SetText(ToText());
+			if (e.Control && e.KeyCode == Keys.C) {
+				string text = ToText();
+				if (text.Length > 0)
+					Clipboard.SetText(text);
+			}
 		}
 	}
 }

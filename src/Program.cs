@@ -25,11 +25,19 @@ namespace NntpApp
 		/// </summary>
 		public static bool RenameAllowed;
 
+		/// <summary>
+		/// Loads the settings, starts the account check when an account is set up, and runs the
+		/// main window.
+		/// </summary>
 		[STAThread]
 		public static void Main() {
 			Application.EnableVisualStyles();
+			SetLanguage();
 			DownloadHistory.Instance.Init();
 			ZalraDorStatus.Instance.Init();
+			if (AppConfig.Instance.IsAccountConfigured()) {
+				AccountStatusUpdater updater = AccountStatusUpdater.Instance;
+			}
 			Application.Run(new ZalraDor());
 		}
 

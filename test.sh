@@ -14,7 +14,7 @@ trap 'kill $stub 2>/dev/null; rm -rf "$ZALRADOR_HOME"' EXIT
 for i in $(seq 1 100); do grep -q ready "$ZALRADOR_HOME/stub.log" && break; sleep 0.2; done
 grep -q ready "$ZALRADOR_HOME/stub.log" || { echo "stub did not start:"; cat "$ZALRADOR_HOME/stub.log"; exit 1; }
 runner=$(find "$(dotnet nuget locals global-packages --list | sed 's/^[^:]*: *//')/xunit.runner.console/2.9.3/tools/net48" -name xunit.console.exe)
-xvfb-run -a mono "$runner" tests/bin/Debug/net48/NntpApp.Tests.dll -noshadow -xml "$ZALRADOR_HOME/results.xml"
+xvfb-run -a mono "$runner" tests/bin/Debug/net48/NntpApp.Tests.dll -noshadow -verbose -xml "$ZALRADOR_HOME/results.xml"
 rc=$?
 passed=$(grep -o 'passed="[0-9]*"' "$ZALRADOR_HOME/results.xml" | head -1 | tr -dc 0-9)
 failed=$(grep -o 'failed="[0-9]*"' "$ZALRADOR_HOME/results.xml" | head -1 | tr -dc 0-9)

@@ -30,6 +30,7 @@ namespace NntpApp
 			Application.EnableVisualStyles();
 			DownloadHistory.Instance.Init();
 			ZalraDorStatus.Instance.Init();
+			web.WebServer.Start();
 			Application.Run(new ZalraDor());
 		}
 

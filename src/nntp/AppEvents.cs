@@ -13,6 +13,7 @@ namespace NntpApp.nntp
 		public static event FailedDownloadHandler FailedDownload;
 		public static event DownloadFolderChangedHandler DownloadFolderChanged;
 		public static event PauseChangedHandler PauseChanged;
+		public static event WebserverSettingsChangedHandler WebserverSettingsChanged;
 
 		private static volatile bool paused;
 
@@ -56,6 +57,12 @@ namespace NntpApp.nntp
 
 		public static void FirePartnerInfoChanged() {
 			PartnerInfoChangedHandler handler = PartnerInfoChanged;
+			if (handler != null)
+				handler();
+		}
+
+		public static void FireWebserverSettingsChanged() {
+			WebserverSettingsChangedHandler handler = WebserverSettingsChanged;
 			if (handler != null)
 				handler();
 		}

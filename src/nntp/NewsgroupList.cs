@@ -40,6 +40,18 @@ namespace NntpApp.nntp {
 			}
 		}
 
+		/// <summary>
+		/// Removes the group, and its name from every category.
+		/// </summary>
+		public void Remove(Newsgroup group) {
+			lock(this) {
+				Groups.Remove(group);
+				foreach(Category cat in Categories)
+					cat.GroupNames.Remove(group.Name);
+				Save();
+			}
+		}
+
 		public void AddGroupToCategory(Category cat, string groupName) {
 			lock(this) {
 				if(!cat.GroupNames.Contains(groupName))

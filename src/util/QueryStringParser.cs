@@ -7,7 +7,8 @@ namespace NntpApp.util
 	{
 		/// <summary>
 		/// Splits "a=1&amp;b&amp;c=x%20y" into its parameters, decoding "+" and "%xx" with enc. A
-		/// parameter without "=" gets the value "". A repeated name keeps its last value.
+		/// parameter without "=" gets the value "". A repeated name (e.g. ticked checkboxes) keeps
+		/// all its values, joined by commas.
 		/// </summary>
 		public static Map<string, string> Parse(string query, Encoding enc) {
 			Map<string, string> result = new Map<string, string>();
@@ -15,10 +16,11 @@ namespace NntpApp.util
 				if (part.Length == 0)
 					continue;
 				int idx = part.IndexOf('=');
-				if (idx == -1)
-					result[HttpUtility.UrlDecode(part, enc)] = "";
-				else
-					result[HttpUtility.UrlDecode(part.Substring(0, idx), enc)] = HttpUtility.UrlDecode(part.Substring(idx + 1), enc);
+				string name = HttpUtility.UrlDecode(idx == -1 ? part : part.Substring(0, idx), enc);
+				string value = idx == -1 ? "" : HttpUtility.UrlDecode(part.Substring(idx + 1), enc);
+				if (result.ContainsKey(name))
+					value = result[name] + "," + value;
+				result[name] = value;
 			}
 			return result;
 		}

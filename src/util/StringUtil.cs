@@ -23,6 +23,13 @@ namespace NntpApp.util
 			return defaultValue;
 		}
 
+		/// <summary>
+		/// The lines of s, split at CR LF or LF.
+		/// </summary>
+		public static string[] SplitLines(string s) {
+			return s.Replace("\r\n", "\n").Split('\n');
+		}
+
 		public static string Merge(string[] parts, string separator) {
 			return string.Join(separator, parts);
 		}

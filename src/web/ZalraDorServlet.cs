@@ -89,11 +89,15 @@ public class ZalraDorServlet : HttpServlet
 			{
 				throw new WebRedirect("/newsgroups");
 			}
+			else
+			{
+				res.SetStatus(404, "Not found");
+			}
 		}
 		catch(WebRedirect ex)
 		{
 			ctx.ClearOutput();
-			ctx.Response.SetStatus(301, "Redirect");
+			ctx.Response.SetStatus(302, "Found");
 			ctx.Response.Header["Location"] = ex.TargetPath;
 		}
 		catch(Exception ex)
@@ -164,7 +168,7 @@ public class ZalraDorServlet : HttpServlet
 			AppCommands.SetFlatrateActivated(false, false);
 		}
 
-		ctx.Response.SetStatus(301, "Redirect");
+		ctx.Response.SetStatus(302, "Found");
 		ctx.Response.Header["Location"] = redirect;
 	}
 

@@ -60,6 +60,7 @@ namespace ZalraDorStub
                 case "search": Search(); break;
                 case "search_threads": SearchThreads(); break;
                 case "thread_files": ThreadFiles(); break;
+                case "get_files": GetFiles(); break;
                 case "msgid": MsgID(); break;
                 case "msgid_batch": MsgIDBatch(); break;
                 case "get_nfo": GetNfo(); break;
@@ -72,6 +73,7 @@ namespace ZalraDorStub
                 case "thumbnails_for_thread": ThumbnailsForThread(); break;
                 case "server_list": ServerList(); break;
                 case "update_check": UpdateCheck(); break;
+                case "chat_receive": ChatReceive(); break;
                 default: return false;
             }
             return true;
@@ -130,6 +132,25 @@ namespace ZalraDorStub
             {
                 SendThread(thread);
                 foreach (DataFile file in data.FilesOf(thread))
+                {
+                    str.SendBool(true);
+                    SendArticle(file);
+                }
+            }
+            str.SendBool(false);
+        }
+
+        private void GetFiles()
+        {
+            List<long> ids = new List<long>();
+            while (str.GetBool())
+                ids.Add(str.GetLong());
+
+            str.SendBool(true);
+            foreach (long id in ids)
+            {
+                DataFile file = data.GetFile(id);
+                if (file != null)
                 {
                     str.SendBool(true);
                     SendArticle(file);
@@ -364,6 +385,36 @@ namespace ZalraDorStub
             str.SendDate(StubData.ParseDate(u["created"]));
             str.SendDate(StubData.ParseDate(u["modified"]));
             str.SendInt(variant);
+        }
+
+        /// <summary>
+        /// The room's earlier messages, then the end of the stream (a real room goes on sending).
+        /// </summary>
+        private void ChatReceive()
+        {
+            string nickname = str.GetString();
+            long room = str.GetLong();
+            str.GetBool();
+            str.GetBool();
+            str.GetInt();
+
+            str.SendBool(true);
+            str.SendString(string.IsNullOrEmpty(nickname) ? "guest" : nickname);
+            foreach (ChatLine line in data.Chat)
+            {
+                str.SendBool(true);
+                str.SendInt(0);
+                str.SendString(line.Text);
+                str.SendString(line.User);
+                str.SendBool(false);
+                str.SendLong(room);
+                str.SendInt(0);
+                str.SendInt(0);
+                str.SendInt(0);
+                str.SendBool(false);
+                str.SendBool(false);
+            }
+            str.SendBool(false);
         }
 
         #endregion ──────────────────────────────────────────────────────────────────────────────

@@ -53,6 +53,11 @@ namespace ZalraDorStub
         public byte[] Jpeg;
     }
 
+    public class ChatLine
+    {
+        public string User, Text;
+    }
+
     public class Server
     {
         public long ID;
@@ -71,6 +76,7 @@ namespace ZalraDorStub
         public List<Comment> Comments = new List<Comment>();
         public List<Thumb> Thumbs = new List<Thumb>();
         public List<Server> Servers = new List<Server>();
+        public List<ChatLine> Chat = new List<ChatLine>();
         public Dictionary<long, byte[]> Nfos = new Dictionary<long, byte[]>();
         public Dictionary<string, string> Update = new Dictionary<string, string>();
 
@@ -110,6 +116,9 @@ namespace ZalraDorStub
 
             foreach (string[] f in Read(dir, "servers.txt"))
                 Servers.Add(new Server { ID = long.Parse(f[0]), Name = f[1], Host = f[2], Port = int.Parse(f[3]), Weight = int.Parse(f[4]) });
+
+            foreach (string[] f in Read(dir, "chat.txt"))
+                Chat.Add(new ChatLine { User = f[0], Text = f[1] });
 
             foreach (string path in Directory.GetFiles(Path.Combine(dir, "nfo"), "*.nfo"))
                 Nfos[long.Parse(Path.GetFileNameWithoutExtension(path))] = System.IO.File.ReadAllBytes(path);

@@ -37,6 +37,14 @@ namespace NntpApp.nntp.autodl
 			ThreadUtil.StartThread("Auto Download", delegate { Start(entry); });
 		}
 
+		/// <summary>
+		/// The threads started, in no particular order.
+		/// </summary>
+		public List<Entry> GetEntries() {
+			lock (entries)
+				return new List<Entry>(entries.Values);
+		}
+
 		private void Start(Entry entry) {
 			entry.State = DownloadState.Search;
 			List<Article> articles = null;
@@ -81,7 +89,7 @@ namespace NntpApp.nntp.autodl
 			task.Run();
 		}
 
-		private class Entry
+		public class Entry
 		{
 			public Filegroup Thread;
 			public FailedStartAction OnFailedStart;

@@ -22,5 +22,11 @@ namespace NntpApp.nntp.thumbnail {
 		public string Title;
 		public int FileSize;
 		public byte[] Content;
+
+		public class SortFileName : util.DelegateComparer<Thumbnail> {
+			public override IComparable Get(Thumbnail th) {
+				return th.FileName;
+			}
+		}
 	}
 }

@@ -209,5 +209,74 @@ namespace NntpApp.Tests {
 			Reply group = Request("/newsgroup/<b>", cookie);
 			Assert.DoesNotContain("<b>", group.Body);
 		}
+		[Fact]
+		public void TheNewsgroupManagerSubscribesAndUnsubscribesASearchedGroup() {
+			string cookie = Login();
+			string group = "alt.binaries.pictures.nature";
+			Request("/newsgroup_manager", cookie, "q=pictures&unsubscribe=" + group);
+			Assert.Null(NewsgroupList.Subscribed.Find(group));
+			Assert.Contains("<button type=\"submit\" name=\"subscribe\" value=\"" + group + "\">", Request("/newsgroup_manager?q=pictures", cookie).Body);
+
+			Reply subscribe = Request("/newsgroup_manager", cookie, "q=pictures&subscribe=" + group);
+			Assert.Equal("/newsgroup_manager?q=pictures", subscribe.Location);
+			Assert.NotNull(NewsgroupList.Subscribed.Find(group));
+			Assert.Contains("name=\"unsubscribe\" value=\"" + group + "\"", Request("/newsgroup_manager?q=pictures", cookie).Body);
+
+			Request("/newsgroup_manager", cookie, "q=pictures&unsubscribe=" + group);
+			Assert.Null(NewsgroupList.Subscribed.Find(group));
+		}
+
+		[Fact]
+		public void TheDownloadWizardStartsAThreadGivenByLinkAndRefusesAnUnknownOne() {
+			string cookie = Login();
+			Reply start = Request("/wizard", cookie, "link=" + Uri.EscapeDataString(ZalradorLink.NewThreadLink(1006, false).ToString()));
+			Assert.Equal(302, start.Status);
+			Assert.Equal("/wizard", start.Location);
+			Assert.Contains("<a href=\"/filegroup/1006\">", Request("/wizard", cookie).Body);
+
+			Reply unknown = Request("/wizard", cookie, "link=999999");
+			Assert.Equal(200, unknown.Status);
+			Assert.Contains("No thread was found for this link or ID.", unknown.Body);
+			WaitUntil(() => Request("/wizard", cookie).Body.Contains("<td>failed</td>"));
+		}
+
+		[Fact]
+		public void SettingsAreSavedToTheConfig() {
+			string cookie = Login();
+			AppConfig cfg = AppConfig.Instance;
+			bool erotic = cfg.GetFilterErotic();
+			try {
+				Reply save = Request("/settings", cookie, "folder=" + Uri.EscapeDataString(cfg.GetDownloadFolder())
+					+ "&connections=7&speedlimit=on&password=&port=" + port + "&save=Save");
+				Assert.Equal("/settings", save.Location);
+				Assert.Equal(7, cfg.GetNntpConnections());
+				Assert.True(cfg.GetBool("SpeedLimit.Enabled", false));
+				Assert.False(cfg.GetFilterErotic());
+				Assert.Equal(Password, cfg.GetString("Webserver.Password", null));
+				Assert.Contains("Nntp.Connections=7", File.ReadAllText(Path.Combine(Program.CfgPath, "config.txt")));
+			} finally {
+				cfg.SetString("Nntp.Connections", null);
+				cfg.SetString("SpeedLimit.Enabled", null);
+				cfg.SetBool("Filter.Erotic", erotic);
+			}
+		}
+
+		[Fact]
+		public void TheChatShowsTheRoomAndSendingEndsAtTheRefusedSignIn() {
+			string cookie = Login();
+			string chat = Request("/chat", cookie).Body;
+			Assert.Contains("<div><b>nightowl:</b> Hello everyone :)</div>", chat);
+			Assert.Contains("<div><b>hiker2:</b> Thanks! ;)</div>", chat);
+
+			Assert.Contains("No ZalraDor account is set up.", Request("/chat", cookie, "message=hello").Body);
+			try {
+				SetAccount(true);
+				Reply refused = Request("/chat", cookie, "message=hello");
+				Assert.Contains("Login failed.", refused.Body);
+				Assert.Contains("value=\"hello\"", refused.Body);
+			} finally {
+				SetAccount(false);
+			}
+		}
 	}
 }

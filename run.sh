@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds what is missing, starts the stub on 127.0.0.1 and runs the program against it with a
-# temporary config folder (ZALRADOR_HOME) whose config.txt sets Servers.Address=127.0.0.1.
+# temporary config folder (ZALRADOR_HOME) whose config.txt sets Servers.Address=127.0.0.1 and
+# enables the web interface on 127.0.0.1:8090 (password zalrador).
 set -u
 cd "$(dirname "$0")"
 top=$(pwd)
@@ -13,7 +14,7 @@ if [ ! -f "$stubexe" ] || [ -n "$(find stubs -newer "$stubexe" -type f ! -path '
 	dotnet build stubs/ZalraDorStub/ZalraDorStub.csproj -nologo -v q || { echo "build of the stub failed"; exit 1; }
 fi
 export ZALRADOR_HOME=$(mktemp -d)
-echo "Servers.Address=127.0.0.1" > "$ZALRADOR_HOME/config.txt"
+printf 'Servers.Address=127.0.0.1\nWebserver.Enabled=true\nWebserver.Port=8090\nWebserver.Password=zalrador\n' > "$ZALRADOR_HOME/config.txt"
 mono "$stubexe" "$top/stubs/data" > "$ZALRADOR_HOME/stub.log" 2>&1 &
 stub=$!
 trap 'kill $stub 2>/dev/null; rm -rf "$ZALRADOR_HOME"' EXIT

@@ -38,6 +38,7 @@ namespace NntpApp
 			if (AppConfig.Instance.IsAccountConfigured()) {
 				AccountStatusUpdater updater = AccountStatusUpdater.Instance;
 			}
+			web.WebServer.Start();
 			Application.Run(new ZalraDor());
 		}
 

@@ -23,7 +23,7 @@ namespace NntpApp.Tests {
 			Assert.Equal(new[] { "alt.binaries.sounds.lossless.demo", "alt.binaries.sounds.mp3.demo" },
 				list.Categories.Single(c => c.Name == "Music").GroupNames.OrderBy(n => n));
 			Assert.Equal(new[] { "alt.binaries.ebooks.demo" }, list.Categories.Single(c => c.Name == "Books").GroupNames);
-			Assert.DoesNotContain(list.Categories, c => c.Name == "Movies" || c.Name == "Science");
+			Assert.DoesNotContain(list.Categories, c => c.Name == "Software" || c.Name == "Science");
 			Assert.NotNull(list.Find("alt.binaries.sounds.mp3.demo"));
 			Assert.NotNull(list.Find("alt.binaries.ebooks.demo"));
 		}

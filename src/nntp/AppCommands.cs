@@ -49,5 +49,16 @@ namespace NntpApp.nntp {
 				}
 			});
 		}
+
+		/// <summary>
+		/// Switches flatrate downloading on or off (Flatrate.Activated, saved) and raises
+		/// AppEvents.FlatrateChanged. interactive is true when the desktop window asks; the web
+		/// interface passes false.
+		/// </summary>
+		public static void SetFlatrateActivated(bool activated, bool interactive) {
+			AppConfig.Instance.SetBool("Flatrate.Activated", activated);
+			AppConfig.Instance.Save();
+			AppEvents.FireFlatrateChanged();
+		}
 	}
 }

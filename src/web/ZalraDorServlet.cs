@@ -93,7 +93,7 @@ public class ZalraDorServlet : HttpServlet
 		catch(WebRedirect ex)
 		{
 			ctx.ClearOutput();
-			ctx.Response.SetStatus(301, "Redirect");
+			ctx.Response.SetStatus(302, "Found");
 			ctx.Response.Header["Location"] = ex.TargetPath;
 		}
 		catch(Exception ex)
@@ -164,7 +164,7 @@ public class ZalraDorServlet : HttpServlet
 			AppCommands.SetFlatrateActivated(false, false);
 		}
 
-		ctx.Response.SetStatus(301, "Redirect");
+		ctx.Response.SetStatus(302, "Found");
 		ctx.Response.Header["Location"] = redirect;
 	}
 

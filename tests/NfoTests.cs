@@ -20,13 +20,13 @@ namespace NntpApp.Tests {
 				main.Show();
 				string path = Path.GetTempFileName();
 				byte[] art = { 0xC9, 0xCD, 0xBB };
-				File.WriteAllBytes(path, art.Concat(Encoding.ASCII.GetBytes(" Demo\r\nWeb: http://www.example.com/demo\nGroup: alt.binaries.sounds.mp3.demo\n")).ToArray());
+				File.WriteAllBytes(path, art.Concat(Encoding.ASCII.GetBytes(" Demo\r\nGroup: alt.binaries.sounds.mp3.demo\nWeb: http://www.example.com/demo\n")).ToArray());
 				ZalraDorNfo.OpenNfoFile(path);
 				Assert.True(Ui.WaitFor(() => Application.OpenForms.OfType<ThreadNfoForm>().Any()));
 				ThreadNfoForm nfo = Application.OpenForms.OfType<ThreadNfoForm>().First();
 				Assert.Equal(Path.GetFileName(path), nfo.Text);
 				LayoutControl layout = Ui.Find<LayoutControl>(nfo, "layoutControl");
-				Assert.StartsWith("\u2554\u2550\u2557 Demo\nWeb: ", layout.ToText());
+				Assert.StartsWith("\u2554\u2550\u2557 Demo\nGroup: ", layout.ToText());
 
 				LayoutControl.Piece link = layout.pieces.First(p => p.Text == "alt.binaries.sounds.mp3.demo");
 				Ui.Click(layout, (int)link.Bounds.X + 2, (int)link.Bounds.Y + 2, 1);

@@ -196,12 +196,9 @@ namespace NntpApp.forms
             if (start >= line.Length)
                 return -1;
             int idx = line.IndexOf("http://", start);
-            if (idx != -1)
-                return idx;
-
-            idx = line.IndexOf("alt.binaries.", start);
-            if (idx != -1)
-                return idx;
+            int idxGroup = line.IndexOf("alt.binaries.", start);
+            if (idx == -1 || (idxGroup != -1 && idxGroup < idx))
+                return idxGroup;
             return idx;
         }
 

@@ -89,6 +89,7 @@ namespace NntpApp.controls
 		private List<T> items = new List<T>();
 		private VScrollBar scrollBar = new VScrollBar();
 		private int selected = -1;
+		private List<int> marked = new List<int>();
 		private string sortColumn;
 		private bool sortDown;
 		private bool scrollBarAlwaysVisible;
@@ -126,6 +127,9 @@ namespace NntpApp.controls
 				items = value;
 				if (selected >= items.Count)
 					selected = -1;
+				marked.Clear();
+				if (selected != -1)
+					marked.Add(selected);
 				UpdateScrollBar();
 				Invalidate();
 			}
@@ -187,8 +191,24 @@ namespace NntpApp.controls
 			Invalidate();
 		}
 
+		/// <summary>
+		/// The selected items in list order; with SelectionMode MultiSimple or MultiExtended a
+		/// click with Ctrl adds or removes a row and one with Shift selects the rows up to it.
+		/// </summary>
+		public List<T> SelectedItems {
+			get {
+				List<T> list = new List<T>();
+				for (int i = 0; i < items.Count; i++) {
+					if (marked.Contains(i))
+						list.Add(items[i]);
+				}
+				return list;
+			}
+		}
+
 		public void SetNoSelection() {
 			selected = -1;
+			marked.Clear();
 			Invalidate();
 		}
 
@@ -240,7 +260,7 @@ namespace NntpApp.controls
 			int top = scrollBar.Value;
 			for (int i = top; i < items.Count && i < top + VisibleRows + 1; i++) {
 				int y = HeaderHeight + (i - top) * ItemHeight;
-				bool isSelected = i == selected;
+				bool isSelected = marked.Contains(i);
 				if (isSelected)
 					g.FillRectangle(SystemBrushes.Highlight, 0, y, x, ItemHeight);
 				int cx = 0;
@@ -288,6 +308,8 @@ namespace NntpApp.controls
 			base.OnMouseDown(e);
 			Focus();
 			Column col = ColumnAt(e.X);
+			if (e.Button == MouseButtons.Right && CanChangeSelection && RowAt(e.Y) != -1 && !marked.Contains(RowAt(e.Y)))
+				Select(RowAt(e.Y));
 			if (e.Button != MouseButtons.Left || col == null)
 				return;
 			if (e.Y < HeaderHeight) {
@@ -298,12 +320,28 @@ namespace NntpApp.controls
 			int index = RowAt(e.Y);
 			if (index == -1)
 				return;
-			if (CanChangeSelection && SelectionMode != SelectionMode.None) {
-				selected = index;
-				Invalidate();
-			}
+			if (CanChangeSelection && SelectionMode != SelectionMode.None)
+				Select(index);
 			if (e.Clicks == 1 && ClickItem != null)
 				ClickItem(items[index], index, col.ID);
+		}
+
+		private void Select(int index) {
+			bool multi = SelectionMode == SelectionMode.MultiSimple || SelectionMode == SelectionMode.MultiExtended;
+			if (multi && (ModifierKeys & Keys.Control) != 0) {
+				if (!marked.Remove(index))
+					marked.Add(index);
+			} else if (multi && (ModifierKeys & Keys.Shift) != 0 && selected != -1) {
+				marked.Clear();
+				for (int i = Math.Min(selected, index); i <= Math.Max(selected, index); i++)
+					marked.Add(i);
+				index = selected;
+			} else {
+				marked.Clear();
+				marked.Add(index);
+			}
+			selected = index;
+			Invalidate();
 		}
 
 		protected override void OnMouseDoubleClick(MouseEventArgs e) {

@@ -37,16 +37,21 @@ namespace NntpApp.forms {
 			file.DropDownItems.Add(NewItem("menu_open_nfo", OpenNfo_Click));
 			file.DropDownItems.Add(new ToolStripSeparator());
 			file.DropDownItems.Add(NewItem("menu_exit", delegate { Close(); }));
+			ToolStripMenuItem search = NewItem("menu_search", Search_Click);
 			ToolStripMenuItem tools = NewItem("menu_tools");
 			tools.DropDownItems.Add(NewItem("menu_wizard", Wizard_Click));
 			tools.DropDownItems.Add(NewItem("menu_diagnosis", Diagnosis_Click));
 			tools.DropDownItems.Add(NewItem("menu_providers", Providers_Click));
 			ToolStripMenuItem account = NewItem("menu_account");
 			account.DropDownItems.Add(NewItem("menu_trial", Trial_Click));
-			menu.Items.AddRange(new ToolStripItem[] { file, tools, account });
+			menu.Items.AddRange(new ToolStripItem[] { file, search, tools, account });
 
 			tabs.Dock = DockStyle.Fill;
 			tabs.ImageList = tabImages;
+			tabs.SelectedIndexChanged += delegate {
+				if (tabs.SelectedTab != null && tabs.SelectedTab.Controls.Count > 0 && tabs.SelectedTab.Controls[0] is SearchPanel)
+					((SearchPanel)tabs.SelectedTab.Controls[0]).CmdSelected();
+			};
 
 			disclaimer.Dock = DockStyle.Bottom;
 			disclaimer.Height = 90;
@@ -134,6 +139,12 @@ namespace NntpApp.forms {
 				if (dialog.ShowDialog(this) == DialogResult.OK)
 					ZalraDorNfo.OpenNfoFile(dialog.FileName);
 			}
+		}
+
+		private void Search_Click(object sender, EventArgs e) {
+			SearchForm form = new SearchForm();
+			AddTab(form, resources.GetString("search_tab"));
+			form.CmdSelected();
 		}
 
 		private void Wizard_Click(object sender, EventArgs e) {

@@ -28,6 +28,7 @@ namespace NntpApp.nntp {
 			col = table.AddColumn("date", "Date", 130);
 			col.AddText(thread => thread.LastDate.ToString("yyyy-MM-dd HH:mm"));
 			col.CanSort = false;
+			ThreadCommands.AttachThreadMenu(table);
 			ZalraDor.Instance.AddTab(table, name);
 			ZalraDor.Instance.SetTabIcon(table, NntpUtil.GetNewsgroupIcon(new Newsgroup(name)));
 
@@ -48,6 +49,32 @@ namespace NntpApp.nntp {
 					WinUtil.SetBusy(table, false);
 				}
 			});
+		}
+
+		/// <summary>
+		/// Opens a tab for the thread's files and returns it; SetFiles fills it. May be called from
+		/// any thread.
+		/// </summary>
+		public static ThreadContentPanel ShowThreadFiles(string newsgroup, Filegroup thread, string title) {
+			ThreadContentPanel panel = null;
+			ThreadUtil.RunInMainThreadWait(ZalraDor.Instance, delegate {
+				panel = new ThreadContentPanel();
+				ZalraDor.Instance.AddTab(panel, title);
+			});
+			return panel;
+		}
+
+		/// <summary>
+		/// Opens a thread of thumbnails. The desktop has no thumbnail view yet, so the thread's
+		/// files open.
+		/// </summary>
+		public static void OpenThumbnailThread(string newsgroup, long threadID, string title) {
+			Filegroup thread = new Filegroup();
+			thread.FilegroupID = threadID;
+			thread.MessageID = threadID.ToString();
+			thread.Newsgroup = newsgroup;
+			thread.Title = title;
+			ZalraDorUtil.OpenFilegroup(null, thread, false, false);
 		}
 
 		/// <summary>

@@ -10,6 +10,10 @@ namespace NntpApp.nntp {
 	/// </summary>
 	public class NewsgroupList {
 		public static NewsgroupList Subscribed = Load(Path.Combine(Program.CfgPath, "newsgroups.txt"));
+		/// <summary>
+		/// All groups known to the program, kept in memory only; nothing on the desktop fills it yet.
+		/// </summary>
+		public static NewsgroupList AllGroups = new NewsgroupList();
 
 		public List<Newsgroup> Groups = new List<Newsgroup>();
 		public List<Category> Categories = new List<Category>();

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace NntpApp.util
@@ -13,7 +14,7 @@ namespace NntpApp.util
 		}
 
 		public static bool Contains<T>(T[] array, T item) {
-			return System.Array.IndexOf(array, item) != -1;
+			return Array.IndexOf(array, item) != -1;
 		}
 
 		/// <summary>
@@ -21,6 +22,15 @@ namespace NntpApp.util
 		/// </summary>
 		public static bool IsEmpty<T>(this List<T> list) {
 			return list == null || list.Count == 0;
+		}
+		/// <summary>
+		/// The items in order, in lists of size items; the last list may be shorter.
+		/// </summary>
+		public static List<List<T>> Split<T>(List<T> list, int size) {
+			List<List<T>> result = new List<List<T>>();
+			for (int i = 0; i < list.Count; i += size)
+				result.Add(list.GetRange(i, Math.Min(size, list.Count - i)));
+			return result;
 		}
 	}
 }

@@ -54,6 +54,43 @@ namespace NntpApp.util
 		}
 
 		/// <summary>
+		/// Lays the controls out from left to right, starting where the first one is; a number
+		/// between them is a gap in pixels. A label gets the width of its text, a
+		/// PreferredWidthControl the width it asks for.
+		/// </summary>
+		public static void FixLayout(Graphics g, params object[] items) {
+			int x = -1;
+			foreach (object item in items) {
+				if (item is int) {
+					x += (int)item;
+					continue;
+				}
+				Control c = (Control)item;
+				if (x == -1)
+					x = c.Left;
+				if (c is PreferredWidthControl)
+					c.Width = ((PreferredWidthControl)c).GetPreferredWidth();
+				else if (c is Label && !(c is LinkLabel) && c.Text.Length > 0)
+					c.Width = GraphicsUtil.MeasureString(g, c.Font, c.Text) + 4;
+				c.Left = x;
+				x += c.Width;
+			}
+		}
+
+		/// <summary>
+		/// Cuts the box's text after maxLines lines; with keepCaret the caret stays where it was,
+		/// else it goes to the end.
+		/// </summary>
+		public static void LimitTextBoxLines(TextBox box, int maxLines, bool keepCaret) {
+			string[] lines = box.Text.Split('\n');
+			if (lines.Length <= maxLines)
+				return;
+			int caret = box.SelectionStart;
+			box.Text = string.Join("\n", lines, 0, maxLines).TrimEnd('\r');
+			box.Select(keepCaret ? Math.Min(caret, box.Text.Length) : box.Text.Length, 0);
+		}
+
+		/// <summary>
 		/// Opens a web address or mailto: link with the system's program for it.
 		/// </summary>
 		public static void OpenURL(string url) {

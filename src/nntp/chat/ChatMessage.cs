@@ -1,3 +1,4 @@
+using System;
 using NntpApp.util;
 
 namespace NntpApp.nntp.chat {
@@ -20,6 +21,14 @@ namespace NntpApp.nntp.chat {
 		public bool IsColor;
 		public XColor Color;
 		public Set<string> SpamLinks;
+
+		/// <summary>
+		/// Shown before the user's name, e.g. a comment's rating; null for none.
+		/// </summary>
+		public System.Drawing.Image Image;
+		public long CommentID;
+		public bool ShowDate;
+		public DateTime Date;
 
 		public ChatUser[] UserList;
 

@@ -158,5 +158,44 @@ namespace NntpApp.Tests {
 				ChatUtil.SetNickname(nickname);
 			}
 		}
+		[Fact]
+		public void SendingWithoutANicknameOpensTheNicknameSettingAndKeepsWhatIsEntered() {
+			string nickname = ChatUtil.GetNickname();
+			ChatUtil.SetNickname("");
+			DownloadSetup.SetAccount(true);
+			try {
+				Ui.Run(() => {
+					new NntpApp.forms.ZalraDor();
+					ThreadCommentForm form = new ThreadCommentForm();
+					form.Init(new Filegroup { FilegroupID = 1001, Title = "t" }, new List<Comment>(), 0);
+					form.Show();
+					Ui.Find<TextBox>(form, "textBoxComment").Text = "Hello";
+					List<string> shown = new List<string>();
+					Timer timer = new Timer { Interval = 100 };
+					timer.Tick += delegate {
+						Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f != form && !(f is NntpApp.forms.ZalraDor));
+						if (top == null || shown.Contains(top.Text))
+							return;
+						shown.Add(top.Text);
+						if (top is NntpApp.nntp.config.ConfigForm) {
+							timer.Stop();
+							Ui.Find<TextBox>(top, "textBoxNickname").Text = "newnick";
+							top.AcceptButton.PerformClick();
+						} else
+							top.Close();
+					};
+					timer.Start();
+					Ui.Find<Button>(form, "buttonSend").PerformClick();
+					Assert.Equal(new[] { "Nickname", "Settings" }, shown);
+					Assert.False(form.IsDisposed);
+					form.Close();
+				});
+				Assert.Equal("newnick", ChatUtil.GetNickname());
+				Assert.True(ChatUtil.IsValidNickname());
+			} finally {
+				DownloadSetup.SetAccount(false);
+				ChatUtil.SetNickname(nickname);
+			}
+		}
 	}
 }

@@ -137,6 +137,22 @@ namespace NntpApp.forms {
 		}
 
 		/// <summary>
+		/// Searches files or threads for the text in the category with this ID; an empty or unknown
+		/// one takes all categories.
+		/// </summary>
+		public void StartSearch(string text, bool files, string category) {
+			SetSearchText(text);
+			radioButtonFiles.Checked = files;
+			radioButtonThreads.Checked = !files;
+			comboBoxCategory.SelectedIndex = 0;
+			foreach (object item in comboBoxCategory.Items) {
+				if (item is PresetGroupCategory && ((PresetGroupCategory)item).ID.ToString() == category)
+					comboBoxCategory.SelectedItem = item;
+			}
+			CmdStartSearch();
+		}
+
+		/// <summary>
 		/// Starts a search for the text in the box, in place of one still running.
 		/// </summary>
 		public override void CmdStartSearch() {

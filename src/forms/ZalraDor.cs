@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using NntpApp.nntp;
+using NntpApp.nntp.bookmark;
 using NntpApp.nntp.zalrador;
 using NntpApp.util;
 
@@ -25,6 +27,7 @@ namespace NntpApp.forms {
 		private ToolStripStatusLabel labelSpeed = new ToolStripStatusLabel();
 		private ToolStripStatusLabel labelTimeLeft = new ToolStripStatusLabel();
 		private ToolStripStatusLabel labelAccount = new ToolStripStatusLabel();
+		private ToolStripMenuItem bookmarks;
 
 		public ZalraDor() {
 			Instance = this;
@@ -38,13 +41,18 @@ namespace NntpApp.forms {
 			file.DropDownItems.Add(new ToolStripSeparator());
 			file.DropDownItems.Add(NewItem("menu_exit", delegate { Close(); }));
 			ToolStripMenuItem search = NewItem("menu_search", Search_Click);
+			ToolStripMenuItem imageSearch = NewItem("menu_image_search", ImageSearch_Click);
+			bookmarks = NewItem("menu_bookmarks");
+			bookmarks.DropDownItems.Add(new ToolStripSeparator());
+			bookmarks.DropDownOpening += delegate { InitBookmarksMenu(); };
 			ToolStripMenuItem tools = NewItem("menu_tools");
 			tools.DropDownItems.Add(NewItem("menu_wizard", Wizard_Click));
 			tools.DropDownItems.Add(NewItem("menu_diagnosis", Diagnosis_Click));
 			tools.DropDownItems.Add(NewItem("menu_providers", Providers_Click));
+			tools.DropDownItems.Add(NewItem("menu_server_log", delegate { new ZalraDorLogForm().Show(this); }));
 			ToolStripMenuItem account = NewItem("menu_account");
 			account.DropDownItems.Add(NewItem("menu_trial", Trial_Click));
-			menu.Items.AddRange(new ToolStripItem[] { file, search, tools, account });
+			menu.Items.AddRange(new ToolStripItem[] { file, search, imageSearch, bookmarks, tools, account });
 
 			tabs.Dock = DockStyle.Fill;
 			tabs.ImageList = tabImages;
@@ -145,6 +153,36 @@ namespace NntpApp.forms {
 			SearchForm form = new SearchForm();
 			AddTab(form, resources.GetString("search_tab"));
 			form.CmdSelected();
+		}
+
+		private void ImageSearch_Click(object sender, EventArgs e) {
+			ZalraDorImageSearchForm form = new ZalraDorImageSearchForm();
+			AddTab(form, resources.GetString("image_search_tab"));
+			SetTabIcon(form, Images.Search);
+			form.CmdSelected();
+		}
+
+		/// <summary>
+		/// "Add bookmark", enabled when the front tab can be bookmarked, then each saved bookmark.
+		/// </summary>
+		private void InitBookmarksMenu() {
+			bookmarks.DropDownItems.Clear();
+			BookmarkTab tab = tabs.SelectedTab != null && tabs.SelectedTab.Controls.Count > 0 ? tabs.SelectedTab.Controls[0] as BookmarkTab : null;
+			ToolStripMenuItem add = NewItem("menu_add_bookmark", delegate {
+				Bookmark bookmark = tab.GetBookmark();
+				if (bookmark != null)
+					BookmarkList.Instance.Add(bookmark);
+			});
+			add.Enabled = tab != null;
+			bookmarks.DropDownItems.Add(add);
+			List<Bookmark> list = BookmarkList.Instance.GetList();
+			if (list.Count > 0)
+				bookmarks.DropDownItems.Add(new ToolStripSeparator());
+			foreach (Bookmark bookmark in list) {
+				string link = bookmark.Link;
+				bookmarks.DropDownItems.Add(new ToolStripMenuItem(bookmark.Name, BookmarkUtil.GetIcon(bookmark),
+					delegate { ZalradorLinkUtil.OpenLink(this, link, false); }));
+			}
 		}
 
 		private void Wizard_Click(object sender, EventArgs e) {

@@ -65,16 +65,14 @@ namespace NntpApp.nntp {
 		}
 
 		/// <summary>
-		/// Opens a thread of thumbnails. The desktop has no thumbnail view yet, so the thread's
-		/// files open.
+		/// Opens a tab with the thread's thumbnails. May be called from any thread.
 		/// </summary>
 		public static void OpenThumbnailThread(string newsgroup, long threadID, string title) {
-			Filegroup thread = new Filegroup();
-			thread.FilegroupID = threadID;
-			thread.MessageID = threadID.ToString();
-			thread.Newsgroup = newsgroup;
-			thread.Title = title;
-			ZalraDorUtil.OpenFilegroup(null, thread, false, false);
+			ThreadUtil.RunInMainThreadWait(ZalraDor.Instance, delegate {
+				ThumbnailThreadPanel panel = new ThumbnailThreadPanel(newsgroup, threadID, title);
+				ZalraDor.Instance.AddTab(panel, title);
+				ZalraDor.Instance.SetTabIcon(panel, Images.Image);
+			});
 		}
 
 		/// <summary>

@@ -18,6 +18,9 @@ namespace NntpApp.util
 		public static readonly Image FlagDE = Load("flag_de.png");
 		public static readonly Image FlagFR = Load("flag_fr.png");
 		public static readonly Image FlagES = Load("flag_es.png");
+		public static readonly Image NZB = Load("nzb.png");
+		public static readonly Image Image = Load("image.png");
+		public static readonly Image Search = Load("search.png");
 
 		private static Image Load(string name) {
 			return ResourceData.Instance.CreateImage(name);

@@ -1,0 +1,97 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using NntpApp.controls;
+using NntpApp.forms;
+using NntpApp.nntp.thumbnail;
+using NntpApp.nntp.zalrador;
+using Xunit;
+
+namespace NntpApp.Tests {
+	[Collection("UI")]
+	public class ImageSearchTests {
+		internal static List<Thumbnail> Thumbs(Control panel) {
+			ThumbnailControl control = Ui.All<ThumbnailControl>(panel).Single();
+			return (List<Thumbnail>)typeof(ThumbnailControl).GetField("thumbnails", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control);
+		}
+
+		private static ZalraDorImageSearchForm OpenFromMenu(ZalraDor main) {
+			MenuStrip menu = Ui.All<MenuStrip>(main).First();
+			menu.Items.Cast<ToolStripItem>().First(i => i.Text == "&Image search").PerformClick();
+			return Ui.All<ZalraDorImageSearchForm>(main).Last();
+		}
+
+		private static void Search(ZalraDorImageSearchForm form, string text) {
+			Ui.Find<ComboBox>(form, "textBoxSearch").Text = text;
+			Ui.Find<Button>(form, "buttonGo").PerformClick();
+		}
+
+		[Fact]
+		public void ImageSearchForLakeShowsTwentyThumbnailsAndPagesToTheLastThree() {
+			Ui.Run(() => {
+				ZalraDor main = new ZalraDor();
+				main.Show();
+				ZalraDorImageSearchForm form = OpenFromMenu(main);
+				Search(form, "lake");
+				Button next = Ui.Find<Button>(form, "buttonNext");
+				Assert.True(Ui.WaitFor(() => Thumbs(form).Count == 20 && next.Enabled));
+				Assert.True(Ui.Find<LinkListControl>(form, "linkListPages").Visible);
+				Assert.False(Ui.Find<Button>(form, "buttonPrevious").Enabled);
+				Assert.Equal("lake", form.Parent.Text);
+				Assert.All(Thumbs(form), th => Assert.NotNull(th.Content));
+
+				next.PerformClick();
+				Assert.True(Ui.WaitFor(() => Thumbs(form).Count == 3 && !next.Enabled));
+				Assert.Equal(new[] { "lake_shore_18.jpg", "lake_shore_19.jpg", "lake_shore_20.jpg" }, Thumbs(form).Select(th => th.FileName));
+				Assert.True(Ui.Find<Button>(form, "buttonPrevious").Enabled);
+				main.Close();
+			});
+		}
+
+		[Fact]
+		public void ASearchWithoutMatchesShowsNoResultsInsteadOfThePages() {
+			Ui.Run(() => {
+				ZalraDor main = new ZalraDor();
+				main.Show();
+				ZalraDorImageSearchForm form = OpenFromMenu(main);
+				Search(form, "zebra crossing");
+				Label noResults = Ui.Find<Label>(form, "labelNoResults");
+				Assert.True(Ui.WaitFor(() => noResults.Visible && Ui.Find<Button>(form, "buttonGo").Enabled));
+				Assert.Equal("No images were found for this search.", noResults.Text);
+				Assert.False(Ui.Find<NavigationButton>(form, "navigationButtons").Visible);
+				Assert.Empty(Thumbs(form));
+				main.Close();
+			});
+		}
+
+		[Fact]
+		public void FewerThanThreeCharactersAfterTrimmingAreRefusedWithAMessage() {
+			Ui.Run(() => {
+				ZalraDor main = new ZalraDor();
+				main.Show();
+				ZalraDorImageSearchForm form = OpenFromMenu(main);
+				string shown = null;
+				Timer timer = new Timer { Interval = 100 };
+				timer.Tick += delegate {
+					Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != main);
+					if (box != null) {
+						shown = box.Text;
+						timer.Stop();
+						box.Close();
+					}
+				};
+				timer.Start();
+				Search(form, "  ab ");
+				timer.Stop();
+				Assert.Equal("Image search", shown);
+				Assert.Equal("Image search", form.Parent.Text);
+
+				Search(form, "lak");
+				Assert.Equal("lak", form.Parent.Text);
+				Assert.True(Ui.WaitFor(() => Thumbs(form).Count == 20));
+				main.Close();
+			});
+		}
+	}
+}

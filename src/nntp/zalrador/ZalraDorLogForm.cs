@@ -86,7 +86,7 @@ namespace NntpApp.nntp.zalrador {
 			this.textBoxServer.Name = "textBoxServer";
 			this.textBoxServer.Size = new System.Drawing.Size(196, 20);
 			this.textBoxServer.TabIndex = 1;
-			this.textBoxServer.Text = "search.newsserver.example";
+			this.textBoxServer.Text = "search.newsservice.example";
 			this.textBoxServer.KeyDown += new System.Windows.Forms.KeyEventHandler(this.textBoxServer_KeyDown);
 			// 
 			// buttonConnect

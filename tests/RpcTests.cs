@@ -95,16 +95,14 @@ namespace NntpApp.Tests {
 		public void SignInIsRefusedAndNoAccountStopsBeforeConnecting() {
 			Exception noAccount = Assert.Throws<Exception>(() => new RpcClient(RpcClient.ServerType.Edit));
 			Assert.Contains("account", noAccount.Message);
-			AppConfig.Instance.SetString("Account.Login", "someone");
-			AppConfig.Instance.SetString("Account.Password", "secret");
+			DownloadSetup.SetAccount(true);
 			try {
 				using (RpcClient rpc = new RpcClient(RpcClient.ServerType.Edit)) {
 					RpcException e = Assert.Throws<RpcException>(() => rpc.DeleteThread(1001));
 					Assert.Equal(RpcException.ErrLoginFailed, e.ErrorCode);
 				}
 			} finally {
-				AppConfig.Instance.SetString("Account.Login", null);
-				AppConfig.Instance.SetString("Account.Password", null);
+				DownloadSetup.SetAccount(false);
 			}
 		}
 

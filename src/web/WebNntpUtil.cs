@@ -10,13 +10,7 @@ namespace NntpApp.web
 	public static class WebNntpUtil
 	{
 		public static string FormatSize(long bytes) {
-			if (bytes < 1024)
-				return bytes + " B";
-			if (bytes < 1024 * 1024)
-				return (bytes / 1024.0).ToString("0.0") + " KB";
-			if (bytes < 1024L * 1024 * 1024)
-				return (bytes / (1024.0 * 1024)).ToString("0.0") + " MB";
-			return (bytes / (1024.0 * 1024 * 1024)).ToString("0.0") + " GB";
+			return NntpUtil.FormatSize(bytes);
 		}
 
 		public static string FormatDate(DateTime d) {

@@ -26,8 +26,8 @@ namespace NntpApp
 		public static bool RenameAllowed;
 
 		/// <summary>
-		/// Loads the settings, starts the account check when an account is set up, and runs the
-		/// main window.
+		/// Loads the settings, starts the account check, which runs while an account is set up, and
+		/// runs the main window.
 		/// </summary>
 		[STAThread]
 		public static void Main() {
@@ -35,9 +35,7 @@ namespace NntpApp
 			SetLanguage();
 			DownloadHistory.Instance.Init();
 			ZalraDorStatus.Instance.Init();
-			if (AppConfig.Instance.IsAccountConfigured()) {
-				AccountStatusUpdater updater = AccountStatusUpdater.Instance;
-			}
+			AccountStatusUpdater updater = AccountStatusUpdater.Instance;
 			web.WebServer.Start();
 			Application.Run(new ZalraDor());
 		}

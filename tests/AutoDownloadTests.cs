@@ -24,7 +24,7 @@ namespace NntpApp.Tests {
 				AutoDownloadManager.Instance.AddThread(thread, FailedStartAction.LoadAllFiles);
 				WaitUntil(() => TaskQueue.Instance.GetTasks().Exists(t => t.QueueText == thread.Title));
 				SetAccount(true);
-				AccountStatusUpdater.Instance.SetStatus(AccountStatusEnum.OK, 1000000, true);
+				AccountStatusUpdater.Instance.SetStatus(AccountStatusEnum.OK, true);
 				AppEvents.SetPauseDownloads(false);
 				WaitUntil(() => { lock (downloaded) return downloaded.Count == 2; });
 			} finally {

@@ -25,7 +25,7 @@ namespace NntpApp.Tests {
 			AppEvents.FileDownloaded += onFile;
 			try {
 				SetAccount(true);
-				AccountStatusUpdater.Instance.SetStatus(AccountStatusEnum.OK, 1000000, true);
+				AccountStatusUpdater.Instance.SetStatus(AccountStatusEnum.OK, true);
 				new TaskDownload(null, null, null, selection, false).Run();
 				WaitUntil(() => { lock (downloaded) return downloaded.Count == 2; });
 			} finally {
@@ -50,10 +50,10 @@ namespace NntpApp.Tests {
 				Assert.Equal(expected, FailedDownload(selection));
 
 				SetAccount(true);
-				AccountStatusUpdater.Instance.SetStatus(AccountStatusEnum.Disabled, 0, false);
+				AccountStatusUpdater.Instance.SetStatus(AccountStatusEnum.Disabled, false);
 				Assert.Equal(expected, FailedDownload(selection));
 
-				AccountStatusUpdater.Instance.SetStatus(AccountStatusEnum.DownloadLimit, 0, false);
+				AccountStatusUpdater.Instance.SetStatus(AccountStatusEnum.DownloadLimit, false);
 				Assert.Equal(expected, FailedDownload(selection));
 			} finally {
 				SetAccount(false);
@@ -71,7 +71,7 @@ namespace NntpApp.Tests {
 			});
 			try {
 				SetAccount(true);
-				AccountStatusUpdater.Instance.SetStatus(AccountStatusEnum.OK, 1000000, true);
+				AccountStatusUpdater.Instance.SetStatus(AccountStatusEnum.OK, true);
 				Assert.StartsWith("430 ", FailedDownload(new List<Article> { file }));
 			} finally {
 				SetAccount(false);
@@ -103,7 +103,7 @@ namespace NntpApp.Tests {
 			AppEvents.SetPauseDownloads(true);
 			try {
 				SetAccount(true);
-				AccountStatusUpdater.Instance.SetStatus(AccountStatusEnum.OK, 1000000, true);
+				AccountStatusUpdater.Instance.SetStatus(AccountStatusEnum.OK, true);
 				TaskDownload task = new TaskDownload(null, null, null, selection, false);
 				task.Run();
 				Thread.Sleep(1500);

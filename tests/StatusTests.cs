@@ -17,7 +17,7 @@ namespace NntpApp.Tests {
 			TaskDownload task = new TaskDownload(null, null, null, files, false);
 			try {
 				SetAccount(true);
-				AccountStatusUpdater.Instance.SetStatus(AccountStatusEnum.OK, 1000000, true);
+				AccountStatusUpdater.Instance.SetStatus(AccountStatusEnum.OK, true);
 				task.Run();
 				WaitUntil(() => status.GetStatistics().BytesReceived == before + 3617 + 2840);
 			} finally {

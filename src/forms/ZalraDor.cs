@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using NntpApp.nntp;
 using NntpApp.nntp.bookmark;
+using NntpApp.nntp.config;
 using NntpApp.nntp.zalrador;
 using NntpApp.util;
 
@@ -50,6 +51,7 @@ namespace NntpApp.forms {
 			tools.DropDownItems.Add(NewItem("menu_diagnosis", Diagnosis_Click));
 			tools.DropDownItems.Add(NewItem("menu_providers", Providers_Click));
 			tools.DropDownItems.Add(NewItem("menu_server_log", delegate { new ZalraDorLogForm().Show(this); }));
+			tools.DropDownItems.Add(NewItem("menu_settings", delegate { ConfigForm.DoShow(ConfigTarget.Account); }));
 			ToolStripMenuItem account = NewItem("menu_account");
 			account.DropDownItems.Add(NewItem("menu_trial", Trial_Click));
 			menu.Items.AddRange(new ToolStripItem[] { file, search, imageSearch, bookmarks, tools, account });
@@ -196,6 +198,8 @@ namespace NntpApp.forms {
 			labelSpeed.ForeColor = Color.FromArgb(stat.SpeedColor.R, stat.SpeedColor.G, stat.SpeedColor.B);
 			labelTimeLeft.Text = stat.TimeLeftText;
 			labelAccount.Text = stat.AccountStatus;
+			if (AccountStatusUpdater.Instance.TakeLoginInvalid())
+				new InfoAccountInvalidForm().Show(this);
 		}
 
 		private void Diagnosis_Click(object sender, EventArgs e) {

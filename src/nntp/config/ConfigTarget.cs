@@ -5,6 +5,7 @@ namespace NntpApp.nntp.config
 	/// </summary>
 	public enum ConfigTarget
 	{
-		Nickname
+		Nickname,
+		Account
 	}
 }

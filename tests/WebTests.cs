@@ -19,13 +19,18 @@ namespace NntpApp.Tests {
 	[Collection("Downloads")]
 	public class WebTests {
 		private const string Password = "web-secret";
-		private static readonly int port = StartServer();
+		private static int port = StartServer();
 
-		private static int StartServer() {
+		private static int FreePort() {
 			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 			free.Start();
 			int p = ((IPEndPoint)free.LocalEndpoint).Port;
 			free.Stop();
+			return p;
+		}
+
+		private static int StartServer() {
+			int p = FreePort();
 			AppConfig.Instance.SetBool("Webserver.Enabled", true);
 			AppConfig.Instance.SetString("Webserver.Port", p.ToString());
 			AppConfig.Instance.SetString("Webserver.Password", Password);
@@ -244,14 +249,20 @@ namespace NntpApp.Tests {
 		}
 
 		[Fact]
-		public void SettingsAreSavedToTheConfig() {
+		public void SettingsAreSavedAndFilesAndTheServerMoveToTheNewFolderAndPort() {
 			string cookie = Login();
 			AppConfig cfg = AppConfig.Instance;
 			bool erotic = cfg.GetFilterErotic();
+			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+			File.WriteAllText(Path.Combine(dir, "moved.txt"), "x");
+			int moved = FreePort();
 			try {
-				Reply save = Request("/settings", cookie, "folder=" + Uri.EscapeDataString(cfg.GetDownloadFolder())
-					+ "&connections=7&speedlimit=on&password=&port=" + port + "&save=Save");
-				Assert.Equal("/settings", save.Location);
+				Request("/files", cookie);
+				Reply save = Request("/settings", cookie, "folder=" + Uri.EscapeDataString(dir)
+					+ "&connections=7&speedlimit=on&password=&port=" + moved + "&save=Save");
+				port = moved;
+				Assert.Equal("http://127.0.0.1:" + moved + "/settings", save.Location);
+				Assert.Contains("moved.txt", Request("/files", cookie).Body);
 				Assert.Equal(7, cfg.GetNntpConnections());
 				Assert.True(cfg.GetBool("SpeedLimit.Enabled", false));
 				Assert.False(cfg.GetFilterErotic());
@@ -261,6 +272,8 @@ namespace NntpApp.Tests {
 				cfg.SetString("Nntp.Connections", null);
 				cfg.SetString("SpeedLimit.Enabled", null);
 				cfg.SetBool("Filter.Erotic", erotic);
+				cfg.SetString("Download.Folder", null);
+				Directory.Delete(dir, true);
 			}
 		}
 

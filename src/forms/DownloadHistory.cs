@@ -257,6 +257,14 @@ namespace NntpApp.forms
 			}
 		} // LoadFilesThread
 
+		/// <summary>Drops the list of all files, so the next GetAllFiles reads the download
+		/// folder again.</summary>
+		public void ClearAllFiles()
+		{
+			lock (sync)
+				allFiles = null;
+		}
+
 		/// <summary>Removes the given file from all lists.</summary>
 		public void Remove(string path)
 		{

@@ -1,3 +1,4 @@
+using NntpApp.forms;
 using NntpApp.nntp;
 using NntpApp.util;
 
@@ -30,10 +31,16 @@ namespace NntpApp.web
 					cfg.SetString("Webserver.Password", ctx.GetParam("password"));
 				cfg.SetString("Webserver.Port", NullIfEmpty(ctx.GetParam("port")));
 				cfg.Save();
-				if (folder != cfg.GetDownloadFolder())
+				if (folder != cfg.GetDownloadFolder()) {
+					DownloadHistory.Instance.ClearAllFiles();
 					AppEvents.FireDownloadFolderChanged();
-				if (port != cfg.GetString("Webserver.Port", ""))
+				}
+				if (port != cfg.GetString("Webserver.Port", "")) {
 					AppEvents.FireWebserverSettingsChanged();
+					// The page moves with the server: same host name, new port.
+					string host = (ctx.Request.Header["Host"] ?? "127.0.0.1").Split(':')[0];
+					throw new WebRedirect("http://" + host + ":" + WebServer.GetPort() + "/settings");
+				}
 				throw new WebRedirect("/settings");
 			}
 

@@ -19,6 +19,13 @@ namespace NntpApp.web
 			Restart();
 		}
 
+		/// <summary>
+		/// Webserver.Port, 8080 when not set.
+		/// </summary>
+		public static int GetPort() {
+			return StringUtil.ToInt(AppConfig.Instance.GetString("Webserver.Port", null), 8080);
+		}
+
 		private static void Restart() {
 			lock (sync) {
 				if (server != null)
@@ -33,7 +40,7 @@ namespace NntpApp.web
 				s.AddServlet(ResourceServlet.Prefix, new ResourceServlet());
 				s.AddServlet("/", new ZalraDorServlet());
 				try {
-					s.Bind(IPAddress.Loopback, StringUtil.ToInt(AppConfig.Instance.GetString("Webserver.Port", null), 8080));
+					s.Bind(IPAddress.Loopback, GetPort());
 				} catch (System.Exception e) {
 					AppLog.Log(e);
 					return;

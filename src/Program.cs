@@ -26,8 +26,8 @@ namespace NntpApp
 		public static bool RenameAllowed;
 
 		/// <summary>
-		/// Loads the settings, starts the account check when an account is set up, and runs the
-		/// main window.
+		/// Loads the settings, starts the account check when an account is set up, runs the main
+		/// window and saves the settings when it closes.
 		/// </summary>
 		[STAThread]
 		public static void Main() {
@@ -40,6 +40,7 @@ namespace NntpApp
 			}
 			web.WebServer.Start();
 			Application.Run(new ZalraDor());
+			AppConfig.Instance.Save();
 		}
 
 		private static string GetCfgPath() {

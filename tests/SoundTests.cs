@@ -10,11 +10,11 @@ namespace NntpApp.Tests {
 		public void SoundPlaysToItsEndAndStopsWhenClosed() {
 			string wav = Path.GetTempFileName();
 			try {
-				WriteWav(wav, 8000, 8000 * 2);
+				WriteWav(wav);
 				SoundFileThread sound = new SoundFileThread(wav);
 				Assert.True(WaitFor(() => sound.Position > 0 && sound.Playing, 3000));
 				Assert.True(WaitFor(() => !sound.Playing, 4000));
-				Assert.Equal(2000, sound.Position);
+				Assert.Equal(1000, sound.Position);
 				Assert.False(sound.Closed);
 				sound.Closed = true;
 				Thread.Sleep(700);
@@ -37,12 +37,15 @@ namespace NntpApp.Tests {
 			return condition();
 		}
 
-		static void WriteWav(string path, int rate, int samples) {
+		/// <summary>
+		/// One second of 16-bit stereo at 8000 Hz: a byte rate of 32000.
+		/// </summary>
+		static void WriteWav(string path) {
 			using (BinaryWriter w = new BinaryWriter(File.Create(path))) {
-				w.Write("RIFF".ToCharArray()); w.Write(36 + samples); w.Write("WAVE".ToCharArray());
-				w.Write("fmt ".ToCharArray()); w.Write(16); w.Write((short)1); w.Write((short)1);
-				w.Write(rate); w.Write(rate); w.Write((short)1); w.Write((short)8);
-				w.Write("data".ToCharArray()); w.Write(samples); w.Write(new byte[samples]);
+				w.Write("RIFF".ToCharArray()); w.Write(36 + 32000); w.Write("WAVE".ToCharArray());
+				w.Write("fmt ".ToCharArray()); w.Write(16); w.Write((short)1); w.Write((short)2);
+				w.Write(8000); w.Write(32000); w.Write((short)4); w.Write((short)16);
+				w.Write("data".ToCharArray()); w.Write(32000); w.Write(new byte[32000]);
 			}
 		}
 	}

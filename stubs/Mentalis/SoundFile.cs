@@ -92,7 +92,7 @@ namespace Org.Mentalis.Multimedia {
 					long size = reader.ReadUInt32();
 					long next = s.Position + size + (size & 1);
 					if (id == "fmt " && size >= 12) {
-						reader.ReadInt32();
+						reader.ReadInt64();
 						byteRate = reader.ReadUInt32();
 					} else if (id == "data" && byteRate > 0) {
 						return size * 1000 / byteRate;

@@ -1,6 +1,5 @@
 // Stand-in for the news servers (NNTP, port 119).
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
@@ -9,7 +8,7 @@ using System.Text;
 namespace ZalraDorStub
 {
     /// <summary>
-    /// Stands in for the news servers (port 119): GROUP, BODY and ARTICLE for the part message IDs
+    /// Stands in for the news servers (port 119): GROUP and BODY for the part message IDs
     /// of the stub data, each part yEnc-encoded from its byte range of the data file.
     /// </summary>
     public class NntpService
@@ -46,14 +45,12 @@ namespace ZalraDorStub
                     Send("205 closing connection");
                     return;
                 }
-                else if (cmd == "MODE")
-                    Send("200 reader mode, posting not allowed");
                 else if (cmd == "AUTHINFO")
                     Send("481 authentication failed: the sign-in service is not available");
                 else if (cmd == "GROUP")
                     Group(arg);
-                else if (cmd == "BODY" || cmd == "ARTICLE")
-                    Article(arg, cmd == "ARTICLE");
+                else if (cmd == "BODY")
+                    Body(arg);
                 else
                     Send("500 command not recognized");
             }
@@ -72,7 +69,7 @@ namespace ZalraDorStub
             Send("211 " + count + " " + (count > 0 ? 1 : 0) + " " + count + " " + group.Name);
         }
 
-        private void Article(string id, bool withHead)
+        private void Body(string id)
         {
             string messageID = id.Trim('<', '>');
             DataFile file = data.Files.FirstOrDefault(f => f.Parts.Any(p => p.MessageID == messageID));
@@ -83,18 +80,7 @@ namespace ZalraDorStub
             }
 
             Part part = file.Parts.First(p => p.MessageID == messageID);
-            Write((withHead ? "220" : "222") + " 0 <" + messageID + ">");
-
-            if (withHead)
-            {
-                Write("Path: stub.newsservice.example!not-for-mail");
-                Write("From: " + file.Author);
-                Write("Newsgroups: " + data.GroupOf(file));
-                Write("Subject: " + file.Subject + " (" + part.Num + "/" + file.Parts.Count + ")");
-                Write("Date: " + file.Date.ToString("ddd, dd MMM yyyy HH:mm:ss", CultureInfo.InvariantCulture) + " +0000");
-                Write("Message-ID: <" + messageID + ">");
-                Write("");
-            }
+            Write("222 0 <" + messageID + ">");
 
             Write("=ybegin part=" + part.Num + " total=" + file.Parts.Count + " line=" + LineLength + " size=" + file.Content.Length + " name=" + file.Name);
             Write("=ypart begin=" + (part.Begin + 1) + " end=" + (part.Begin + part.Size));

@@ -66,7 +66,6 @@ namespace ZalraDorStub
                 case "get_nfo": GetNfo(); break;
                 case "get_comments": GetComments(); break;
                 case "preset_groups": PresetGroups(); break;
-                case "group_list": GroupList(); break;
                 case "group_threads": GroupThreads(); break;
                 case "search_newsgroup": SearchNewsgroup(); break;
                 case "search_images": SearchImages(); break;
@@ -243,12 +242,6 @@ namespace ZalraDorStub
                 SendGroups(data.Groups.Where(g => g.Categories.Contains(category)).Take(max));
             }
             str.SendBool(false);
-        }
-
-        private void GroupList()
-        {
-            str.SendBool(true);
-            SendGroups(data.Groups);
         }
 
         private void GroupThreads()

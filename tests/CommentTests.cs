@@ -39,6 +39,7 @@ namespace NntpApp.Tests {
 				Assert.Equal("4/10 - bad", Ui.Find<Label>(form, "labelRatingValue").Text);
 				Assert.Equal("8/10 - good", Ui.Find<Label>(form, "labelAudioValue").Text);
 				Assert.Equal("", Ui.Find<Label>(form, "labelImageValue").Text);
+				Assert.False(new CommentStatistics(new Filegroup { ThreadType = 1025 }, comments).ShowRatingAudio);
 
 				ChatMessageControl messages = Ui.Find<ChatMessageControl>(form, "chatMessageControl");
 				Image[] ratingIcons = { NntpUtil.GetRatingIcon(0), NntpUtil.GetRatingIcon(50), NntpUtil.GetRatingIcon(100) };

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Windows.Forms;
+using NntpApp.controls;
 using NntpApp.forms;
 using NntpApp.nntp;
 using NntpApp.nntp.bookmark;
@@ -42,12 +43,48 @@ namespace NntpApp.Tests {
 			});
 		}
 
+		/// <summary>
+		/// Bookmarks the front tab through the menu, checks the saved bookmark and opens it again
+		/// from the menu.
+		/// </summary>
+		private static void BookmarkAndReopen(ZalraDor main, string name, BookmarkType type, ZalradorLink link) {
+			BookmarksMenu(main).DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "&Add bookmark").PerformClick();
+			Bookmark saved = new BookmarkList().GetList().Single(b => b.Link == link.ToString());
+			Assert.Equal(name, saved.Name);
+			Assert.Equal(type, saved.TargetType);
+			BookmarksMenu(main).DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == name).PerformClick();
+		}
+
 		[Fact]
-		public void AddBookmarkIsOnlyEnabledForABookmarkTabAndASecondBookmarkOfALinkReplacesTheFirst() {
+		public void ThreadSearchThreadFilesAndNewsgroupTabsAreBookmarkedAndReopened() {
 			Ui.Run(() => {
 				ZalraDor main = new ZalraDor();
 				main.Show();
-				main.AddTab(new SearchForm(), "Search");
+				SearchForm search = new SearchForm();
+				main.AddTab(search, "Search");
+				search.StartSearch("night train", false, "");
+				BookmarkAndReopen(main, "night train", BookmarkType.SearchThread, ZalradorLink.NewSearchThreadLink("night train", ""));
+				SearchForm reopened = Ui.All<SearchForm>(main).Last();
+				Assert.NotSame(search, reopened);
+				Assert.True(Ui.WaitFor(() => Ui.Find<Label>(reopened, "labelStatus").Text == "2 results"));
+
+				ZalradorLinkUtil.OpenLink(main, ZalradorLink.NewThreadLink(1005, false).ToString(), false);
+				Assert.True(Ui.WaitFor(() => Ui.All<ThreadContentPanel>(main).Any(p => p.Parent.Text == "Alpine Lakes Photo Set")));
+				BookmarkAndReopen(main, "Alpine Lakes Photo Set", BookmarkType.Filegroup, ZalradorLink.NewThreadLink(1005, false));
+				Assert.True(Ui.WaitFor(() => Ui.All<ThreadContentPanel>(main).Count(p => p.Parent.Text == "Alpine Lakes Photo Set") == 2));
+
+				AppCommands.OpenNewsgroup("alt.binaries.sounds.mp3.demo");
+				BookmarkAndReopen(main, "alt.binaries.sounds.mp3.demo", BookmarkType.Newsgroup, ZalradorLink.NewNewsgroupLink("alt.binaries.sounds.mp3.demo"));
+				Assert.True(Ui.WaitFor(() => Ui.All<Table<Filegroup>>(main).Count(t => t.Parent.Text == "alt.binaries.sounds.mp3.demo" && t.Items.Count == 2) == 2));
+				main.Close();
+			});
+		}
+
+		[Fact]
+		public void AddBookmarkIsDisabledWithoutATabAndASecondBookmarkOfALinkReplacesTheFirst() {
+			Ui.Run(() => {
+				ZalraDor main = new ZalraDor();
+				main.Show();
 				Assert.False(BookmarksMenu(main).DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "&Add bookmark").Enabled);
 
 				string link = ZalradorLink.NewNewsgroupLink("alt.binaries.pictures.nature").ToString();

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -45,6 +46,50 @@ namespace NntpApp.Tests {
 				Assert.True(Ui.WaitFor(() => Thumbs(form).Count == 3 && !next.Enabled));
 				Assert.Equal(new[] { "lake_shore_18.jpg", "lake_shore_19.jpg", "lake_shore_20.jpg" }, Thumbs(form).Select(th => th.FileName));
 				Assert.True(Ui.Find<Button>(form, "buttonPrevious").Enabled);
+				main.Close();
+			});
+		}
+
+		[Fact]
+		public void TheMousesForwardAndBackButtonsTurnThePage() {
+			Ui.Run(() => {
+				ZalraDor main = new ZalraDor();
+				main.Show();
+				ZalraDorImageSearchForm form = OpenFromMenu(main);
+				Search(form, "lake");
+				Assert.True(Ui.WaitFor(() => Thumbs(form).Count == 20 && Ui.Find<Button>(form, "buttonNext").Enabled));
+				IntPtr thumbs = Ui.All<ThumbnailControl>(form).Single().Handle;
+				Message forward = Message.Create(thumbs, 0x020B, (IntPtr)(2 << 16), IntPtr.Zero);
+				main.PreFilterMessage(ref forward);
+				Assert.True(Ui.WaitFor(() => Thumbs(form).Count == 3));
+				Message back = Message.Create(thumbs, 0x020B, (IntPtr)(1 << 16), IntPtr.Zero);
+				main.PreFilterMessage(ref back);
+				Assert.True(Ui.WaitFor(() => Thumbs(form).Count == 20));
+				main.Close();
+			});
+		}
+
+		[Fact]
+		public void DeleteAsksFirstAndEndsAtTheRefusedSignIn() {
+			Ui.Run(() => {
+				ZalraDor main = new ZalraDor();
+				main.Show();
+				ZalraDorImageSearchForm form = OpenFromMenu(main);
+				Search(form, "alpine lake");
+				Assert.True(Ui.WaitFor(() => Thumbs(form).Count == 3));
+				Ui.Click(Ui.All<ThumbnailControl>(form).Single(), 20, 20, 1);
+				bool asked = false;
+				DownloadSetup.SetAccount(true);
+				try {
+					Assert.Equal("Error: The server reported an error: Login failed. Please check your login and password.",
+						Ui.ShownMessage(Ui.Find<Button>(form, "buttonDelete").PerformClick, dialog => {
+							asked = dialog is ConfirmDeleteThumbnailForm;
+							Ui.Find<Button>(dialog, "buttonDelete").PerformClick();
+						}));
+				} finally {
+					DownloadSetup.SetAccount(false);
+				}
+				Assert.True(asked);
 				main.Close();
 			});
 		}

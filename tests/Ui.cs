@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -66,6 +67,32 @@ namespace NntpApp.Tests {
 				Call(c, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 2, x, y, 0));
 				Call(c, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, x, y, 0));
 			}
+		}
+
+		/// <summary>
+		/// Runs body and waits for a message box, which a timer closes; returns its title and text
+		/// as "title: text", or null when none showed within 15 seconds. answer gets each other
+		/// dialog shown meanwhile.
+		/// </summary>
+		public static string ShownMessage(Action body, Action<Form> answer = null) {
+			string shown = null;
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+			timer.Tick += delegate {
+				foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) {
+					FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+					if (text != null) {
+						shown = f.Text + ": " + text.GetValue(f);
+						f.Close();
+					} else if (f.Modal && answer != null) {
+						answer(f);
+					}
+				}
+			};
+			timer.Start();
+			body();
+			WaitFor(() => shown != null);
+			timer.Stop();
+			return shown;
 		}
 
 		private static void Call(Control c, string method, EventArgs e) {

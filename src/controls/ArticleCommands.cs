@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Windows.Forms;
 using NntpApp.forms;
 using NntpApp.nntp;
@@ -12,7 +13,7 @@ namespace NntpApp.controls
 {
 	/// <summary>
 	/// The jobs for the thumbnails selected in a thumbnail view: open their thread's thumbnails or
-	/// files, download their files.
+	/// files, download or delete their files.
 	/// </summary>
 	public class ArticleCommands
 	{
@@ -70,14 +71,37 @@ namespace NntpApp.controls
 			if (selected.Count == 0)
 				return;
 			long[] ids = selected.ConvertAll(th => th.FileID).ToArray();
+			RunBusy("DownloadThumbnails", delegate {
+				List<Article> articles;
+				using (RpcClient rpc = new RpcClient(RpcClient.ServerType.SearchAnonymous))
+					articles = rpc.GetArticles(ids);
+				if (articles.Count > 0)
+					new TaskDownload(selected[0].Title, selected[0].Title, selected[0].Newsgroup, articles, false).Run();
+			});
+		}
+
+		/// <summary>
+		/// After the user confirms, deletes the selected thumbnails' files on the servers, signed
+		/// in.
+		/// </summary>
+		public void Delete() {
+			List<Thumbnail> selected = Selected;
+			if (selected.Count == 0 || !ConfirmDeleteThumbnailForm.Confirm(owner))
+				return;
+			RunBusy("DeleteThumbnails", delegate {
+				using (RpcClient rpc = new RpcClient(RpcClient.ServerType.Edit))
+					rpc.DeleteFiles(selected.ConvertAll(th => th.FileID));
+			});
+		}
+
+		/// <summary>
+		/// Runs job on a worker thread while the owner shows busy; its error is shown to the user.
+		/// </summary>
+		private void RunBusy(string name, ThreadStart job) {
 			WinUtil.SetBusy(owner, true);
-			ThreadUtil.StartThread("DownloadThumbnails", delegate {
+			ThreadUtil.StartThread(name, delegate {
 				try {
-					List<Article> articles;
-					using (RpcClient rpc = new RpcClient(RpcClient.ServerType.SearchAnonymous))
-						articles = rpc.GetArticles(ids);
-					if (articles.Count > 0)
-						new TaskDownload(selected[0].Title, selected[0].Title, selected[0].Newsgroup, articles, false).Run();
+					job();
 				} catch (Exception e) {
 					ThreadUtil.RunInMainThreadWait(ZalraDor.Instance, delegate { ZalraDorUtil.Error(owner, e); });
 				} finally {

@@ -6,7 +6,7 @@ namespace NntpApp.controls
 {
 	/// <summary>
 	/// Buttons for the thumbnails selected in a thumbnail view: their thread's thumbnails, the
-	/// thread's files, download.
+	/// thread's files, download, delete.
 	/// </summary>
 	public class ImageButtonBar : UserControl
 	{
@@ -15,11 +15,12 @@ namespace NntpApp.controls
 		private Button buttonThread = new Button();
 		private Button buttonFiles = new Button();
 		private Button buttonDownload = new Button();
+		private Button buttonDelete = new Button();
 		private ArticleCommands commands;
 
 		public ImageButtonBar() {
 			int x = 0;
-			foreach (Button b in new Button[] { buttonThread, buttonFiles, buttonDownload }) {
+			foreach (Button b in new Button[] { buttonThread, buttonFiles, buttonDownload, buttonDelete }) {
 				b.FlatStyle = FlatStyle.System;
 				b.Enabled = false;
 				b.SetBounds(x, 0, 120, 23);
@@ -35,6 +36,9 @@ namespace NntpApp.controls
 			buttonDownload.Name = "buttonDownload";
 			buttonDownload.Text = resources.GetString("download");
 			buttonDownload.Click += delegate { commands.Download(); };
+			buttonDelete.Name = "buttonDelete";
+			buttonDelete.Text = resources.GetString("delete");
+			buttonDelete.Click += delegate { commands.Delete(); };
 		}
 
 		/// <summary>
@@ -47,6 +51,7 @@ namespace NntpApp.controls
 				buttonThread.Enabled = any;
 				buttonFiles.Enabled = any;
 				buttonDownload.Enabled = any && ZalraDorPermission.DownloadAllowed;
+				buttonDelete.Enabled = any;
 			};
 		}
 	}

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using NntpApp.controls;
 using NntpApp.nntp;
+using NntpApp.nntp.bookmark;
 using NntpApp.nntp.zalrador;
 using NntpApp.util;
 
@@ -11,7 +12,7 @@ namespace NntpApp.forms {
 	/// The search tab: a search text, a category, threads or files; the service's results show in
 	/// a table as they arrive.
 	/// </summary>
-	public class SearchForm : SearchPanel {
+	public class SearchForm : SearchPanel, BookmarkTab {
 		private static XResource resources = new XResource("Search");
 
 		private Panel panelTop = new Panel();
@@ -53,12 +54,6 @@ namespace NntpApp.forms {
 			label1.SetBounds(8, 10, 80, 16);
 			comboBoxSearch.Name = "comboBoxSearch";
 			comboBoxSearch.SetBounds(90, 8, 300, 21);
-			comboBoxSearch.KeyDown += delegate(object sender, KeyEventArgs e) {
-				if (e.KeyCode == Keys.Return) {
-					e.Handled = true;
-					CmdStartSearch();
-				}
-			};
 			buttonGo.Name = "buttonGo";
 			buttonGo.SetBounds(396, 7, 75, 23);
 			buttonGo.Click += delegate { CmdStartSearch(); };
@@ -179,6 +174,20 @@ namespace NntpApp.forms {
 			labelStatus.Text = resources.GetString("searching");
 			WinUtil.SetBusy(this, true);
 			search.Start(SearchResults);
+		}
+
+		/// <summary>
+		/// The search last started, or null before the first.
+		/// </summary>
+		public Bookmark GetBookmark() {
+			if (search == null)
+				return null;
+			return new Bookmark() {
+				Name = search.SearchQuery,
+				Link = (search.SearchFiles ? ZalradorLink.NewSearchFileLink(search.SearchQuery, search.SearchCategory)
+					: ZalradorLink.NewSearchThreadLink(search.SearchQuery, search.SearchCategory)).ToString(),
+				TargetType = search.SearchFiles ? BookmarkType.SearchFile : BookmarkType.SearchThread
+			};
 		}
 
 		/// <summary>

@@ -20,6 +20,16 @@ namespace NntpApp.forms {
 		public abstract void SetSearchText(string text);
 
 		/// <summary>
+		/// Return in the tab's search box runs the search.
+		/// </summary>
+		protected override bool ProcessDialogKey(Keys keyData) {
+			if (keyData != Keys.Return)
+				return base.ProcessDialogKey(keyData);
+			CmdStartSearch();
+			return true;
+		}
+
+		/// <summary>
 		/// Records the search about to run: the tab shows its text as title.
 		/// </summary>
 		protected void SetSearch(string searchText) {

@@ -2,13 +2,14 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using NntpApp.controls;
 using NntpApp.nntp;
+using NntpApp.nntp.bookmark;
 using NntpApp.util;
 
 namespace NntpApp.forms {
 	/// <summary>
 	/// The tab listing one thread's files.
 	/// </summary>
-	public class ThreadContentPanel : UserControl {
+	public class ThreadContentPanel : UserControl, BookmarkTab {
 		private static XResource resources = new XResource("Thread Files");
 
 		private Table<Article> table = new Table<Article>();
@@ -40,6 +41,21 @@ namespace NntpApp.forms {
 				this.thread = thread;
 				table.Items = new List<Article>(thread.Articles);
 			});
+		}
+
+		/// <summary>
+		/// The thread once its files are listed; null before, and for files listed without their
+		/// thread (a file link).
+		/// </summary>
+		public Bookmark GetBookmark() {
+			if (thread == null || thread.FilegroupID == 0)
+				return null;
+			return new Bookmark() {
+				Name = thread.Title,
+				Link = ZalradorLink.NewThreadLink(thread.FilegroupID, false).ToString(),
+				TargetType = BookmarkType.Filegroup,
+				Filegroup = thread
+			};
 		}
 	}
 }

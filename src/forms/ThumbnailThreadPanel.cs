@@ -45,7 +45,7 @@ namespace NntpApp.forms {
 			linkListPages.Font = new Font(Font, FontStyle.Underline);
 			linkListPages.FontText = Font;
 			imageButtonBar.Name = "imageButtonBar";
-			imageButtonBar.SetBounds(8, 34, 400, 24);
+			imageButtonBar.SetBounds(8, 34, 500, 24);
 			imageButtonBar.SetArticleCommands(thumbnailControl.ArticleCommands);
 			panelTop.Controls.AddRange(new Control[] { navigationButtons, linkListPages, imageButtonBar });
 

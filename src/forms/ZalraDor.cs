@@ -6,13 +6,14 @@ using System.Windows.Forms;
 using NntpApp.nntp;
 using NntpApp.nntp.bookmark;
 using NntpApp.nntp.zalrador;
+using NntpApp.task;
 using NntpApp.util;
 
 namespace NntpApp.forms {
 	/// <summary>
 	/// The main window: the menu, the tabs, the disclaimer at the bottom and the status bar.
 	/// </summary>
-	public class ZalraDor : Form {
+	public class ZalraDor : Form, IMessageFilter {
 		public static ZalraDor Instance;
 
 		public static readonly Icon AppIcon = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("NntpApp.resources.images.zalrador.ico"));
@@ -38,6 +39,12 @@ namespace NntpApp.forms {
 
 			ToolStripMenuItem file = NewItem("menu_file");
 			file.DropDownItems.Add(NewItem("menu_open_nfo", OpenNfo_Click));
+			file.DropDownItems.Add(NewItem("menu_close_tab", delegate {
+				// Focus leaves the page first: Mono fails removing the selected page that holds it.
+				tabs.Select();
+				if (tabs.SelectedTab != null)
+					tabs.SelectedTab.Dispose();
+			}));
 			file.DropDownItems.Add(new ToolStripSeparator());
 			file.DropDownItems.Add(NewItem("menu_exit", delegate { Close(); }));
 			ToolStripMenuItem search = NewItem("menu_search", Search_Click);
@@ -77,6 +84,15 @@ namespace NntpApp.forms {
 			statusTimer.Interval = 1000;
 			statusTimer.Tick += delegate { UpdateStatus(); };
 			statusTimer.Start();
+
+			HandleCreated += delegate {
+				Application.AddMessageFilter(this);
+				AppEvents.FailedDownload += ShowFailedDownload;
+			};
+			HandleDestroyed += delegate {
+				Application.RemoveMessageFilter(this);
+				AppEvents.FailedDownload -= ShowFailedDownload;
+			};
 
 			Controls.Add(tabs);
 			Controls.Add(disclaimer);
@@ -139,6 +155,31 @@ namespace NntpApp.forms {
 			int max = ClientSize.Height - menu.Height - statusBar.Height - 100;
 			disclaimer.Height = Math.Max(0, Math.Min(height, max));
 			disclaimer.Visible = disclaimer.Height > 0;
+		}
+
+		/// <summary>
+		/// The mouse's back and forward buttons (WM_XBUTTONDOWN) in this window go to the
+		/// MouseXButtonListener controls of the front tab.
+		/// </summary>
+		public bool PreFilterMessage(ref Message m) {
+			if (m.Msg == 0x020B && tabs.SelectedTab != null && Contains(Control.FromChildHandle(m.HWnd)))
+				PassXButton(tabs.SelectedTab, ((long)m.WParam >> 16 & 0xFFFF) == 1);
+			return false;
+		}
+
+		private static void PassXButton(Control parent, bool isX1) {
+			foreach (Control c in parent.Controls) {
+				if (c is MouseXButtonListener)
+					((MouseXButtonListener)c).OnMouseXButton(isX1, !isX1);
+				PassXButton(c, isX1);
+			}
+		}
+
+		/// <summary>
+		/// Called on the download's thread; shows why it failed.
+		/// </summary>
+		private void ShowFailedDownload(TaskDownload task) {
+			BeginInvoke(new MethodInvoker(delegate { MessageBox.Show(this, task.ErrorText, task.QueueText); }));
 		}
 
 		private void OpenNfo_Click(object sender, EventArgs e) {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using NntpApp.controls;
 using NntpApp.forms;
+using NntpApp.nntp.bookmark;
 using NntpApp.nntp.zalrador;
 using NntpApp.util;
 
@@ -14,10 +15,25 @@ namespace NntpApp.nntp {
 		private const int MaxThreads = 200;
 
 		/// <summary>
+		/// The thread list of a newsgroup tab, which bookmarks the newsgroup.
+		/// </summary>
+		private class NewsgroupTable : Table<Filegroup>, BookmarkTab {
+			public string Newsgroup;
+
+			public Bookmark GetBookmark() {
+				return new Bookmark() {
+					Name = Newsgroup,
+					Link = ZalradorLink.NewNewsgroupLink(Newsgroup).ToString(),
+					TargetType = BookmarkType.Newsgroup
+				};
+			}
+		}
+
+		/// <summary>
 		/// Opens a tab listing the newest threads of the newsgroup, loaded from the service.
 		/// </summary>
 		public static void OpenNewsgroup(string name) {
-			Table<Filegroup> table = new Table<Filegroup>();
+			Table<Filegroup> table = new NewsgroupTable() { Newsgroup = name };
 			table.Font = ZalraDor.Instance.Font;
 			Table<Filegroup>.Column col = table.AddColumn("title", "Title", 520);
 			col.AddText(thread => thread.Title);

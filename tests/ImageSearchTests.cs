@@ -70,7 +70,7 @@ namespace NntpApp.Tests {
 		}
 
 		[Fact]
-		public void DeleteAsksFirstAndEndsAtTheRefusedSignIn() {
+		public void DeleteAsksFirstAndEndsAtTheMissingAccount() {
 			Ui.Run(() => {
 				ZalraDor main = new ZalraDor();
 				main.Show();
@@ -79,16 +79,11 @@ namespace NntpApp.Tests {
 				Assert.True(Ui.WaitFor(() => Thumbs(form).Count == 3));
 				Ui.Click(Ui.All<ThumbnailControl>(form).Single(), 20, 20, 1);
 				bool asked = false;
-				DownloadSetup.SetAccount(true);
-				try {
-					Assert.Equal("Error: The server reported an error: Login failed. Please check your login and password.",
-						Ui.ShownMessage(Ui.Find<Button>(form, "buttonDelete").PerformClick, dialog => {
-							asked = dialog is ConfirmDeleteThumbnailForm;
-							Ui.Find<Button>(dialog, "buttonDelete").PerformClick();
-						}));
-				} finally {
-					DownloadSetup.SetAccount(false);
-				}
+				Assert.Equal("Error: No ZalraDor account is set up. Please enter your login and password in the settings.",
+					Ui.ShownMessage(Ui.Find<Button>(form, "buttonDelete").PerformClick, dialog => {
+						asked = dialog is ConfirmDeleteThumbnailForm;
+						Ui.Find<Button>(dialog, "buttonDelete").PerformClick();
+					}));
 				Assert.True(asked);
 				main.Close();
 			});

@@ -163,12 +163,13 @@ namespace NntpApp.nntp.zalrador {
 					return;
 				string msg;
 				// Tested before RpcException so a connect failure gets the connect text even if it
-				// is also an RpcException. Any unlisted exception type gets the timeout text.
+				// is also an RpcException. A plain Exception carries the program's own text, such as
+				// the missing account; any other unlisted exception type gets the timeout text.
 				if(e is RpcConnectException)
 					msg = GetErrorConnect();
 				else if(e is RpcException)
 					msg = resources.GetString("error") + " " + e.Message;
-				else if(e is ChatException)
+				else if(e is ChatException || e.GetType() == typeof(Exception))
 					msg = e.Message;
 				else
 					msg = GetErrorTimeout();

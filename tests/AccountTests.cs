@@ -14,7 +14,6 @@ namespace NntpApp.Tests {
 		public void AnAccountEnteredInTheSettingsIsSavedCheckedAtOnceAndItsRefusalShown() {
 			Ui.Run(() => {
 				SetAccount(false);
-				AccountStatusUpdater.Instance.TakeLoginInvalid();
 				ZalraDorStatus.Instance.SetAccountStatus(null);
 				ZalraDor main = new ZalraDor();
 				main.Show();

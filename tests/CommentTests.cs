@@ -171,23 +171,10 @@ namespace NntpApp.Tests {
 					form.Init(new Filegroup { FilegroupID = 1001, Title = "t" }, new List<Comment>(), 0);
 					form.Show();
 					Ui.Find<TextBox>(form, "textBoxComment").Text = "Hello";
-					List<string> shown = new List<string>();
-					Timer timer = new Timer { Interval = 100 };
-					timer.Tick += delegate {
-						Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f != form && !(f is NntpApp.forms.ZalraDor));
-						if (top == null || shown.Contains(top.Text))
-							return;
-						shown.Add(top.Text);
-						if (top is NntpApp.nntp.config.ConfigForm) {
-							timer.Stop();
-							Ui.Find<TextBox>(top, "textBoxNickname").Text = "newnick";
-							top.AcceptButton.PerformClick();
-						} else
-							top.Close();
-					};
-					timer.Start();
-					Ui.Find<Button>(form, "buttonSend").PerformClick();
-					Assert.Equal(new[] { "Nickname", "Settings" }, shown);
+					Assert.StartsWith("Nickname: ", Ui.ShownMessage(Ui.Find<Button>(form, "buttonSend").PerformClick, settings => {
+						Ui.Find<TextBox>(settings, "textBoxNickname").Text = "newnick";
+						settings.AcceptButton.PerformClick();
+					}));
 					Assert.False(form.IsDisposed);
 					form.Close();
 				});

@@ -35,7 +35,11 @@ namespace NntpApp.Tests {
 			return articles;
 		}
 
+		/// <summary>
+		/// Also drops a sign-in refusal that an earlier check left for a main window to show.
+		/// </summary>
 		public static void SetAccount(bool configured) {
+			AccountStatusUpdater.Instance.TakeLoginInvalid();
 			AppConfig.Instance.SetString("Account.Login", configured ? "tester" : null);
 			AppConfig.Instance.SetString("Account.Password", configured ? "secret" : null);
 		}

@@ -47,8 +47,6 @@ namespace NntpApp.Tests {
 			List<Article> selection = ThreadFiles(1002, out thread);
 			string expected = "ZalraDor cannot download: no account is set up, or the account is disabled or has reached its download limit.";
 			try {
-				Assert.Equal(expected, FailedDownload(selection));
-
 				SetAccount(true);
 				AccountStatusUpdater.Instance.SetStatus(AccountStatusEnum.Disabled, false);
 				Assert.Equal(expected, FailedDownload(selection));

@@ -29,7 +29,7 @@ namespace NntpApp.Tests {
 		}
 
 		[Fact]
-		public void ImageSearchForLakeShowsTwentyThumbnailsAndPagesToTheLastThree() {
+		public void ImageSearchForLakeShowsTwentyThumbnailsAndPagesToTheLastThreeAndBackByTheMouse() {
 			Ui.Run(() => {
 				ZalraDor main = new ZalraDor();
 				main.Show();
@@ -46,25 +46,13 @@ namespace NntpApp.Tests {
 				Assert.True(Ui.WaitFor(() => Thumbs(form).Count == 3 && !next.Enabled));
 				Assert.Equal(new[] { "lake_shore_18.jpg", "lake_shore_19.jpg", "lake_shore_20.jpg" }, Thumbs(form).Select(th => th.FileName));
 				Assert.True(Ui.Find<Button>(form, "buttonPrevious").Enabled);
-				main.Close();
-			});
-		}
 
-		[Fact]
-		public void TheMousesForwardAndBackButtonsTurnThePage() {
-			Ui.Run(() => {
-				ZalraDor main = new ZalraDor();
-				main.Show();
-				ZalraDorImageSearchForm form = OpenFromMenu(main);
-				Search(form, "lake");
-				Assert.True(Ui.WaitFor(() => Thumbs(form).Count == 20 && Ui.Find<Button>(form, "buttonNext").Enabled));
-				IntPtr thumbs = Ui.All<ThumbnailControl>(form).Single().Handle;
-				Message forward = Message.Create(thumbs, 0x020B, (IntPtr)(2 << 16), IntPtr.Zero);
-				main.PreFilterMessage(ref forward);
-				Assert.True(Ui.WaitFor(() => Thumbs(form).Count == 3));
-				Message back = Message.Create(thumbs, 0x020B, (IntPtr)(1 << 16), IntPtr.Zero);
-				main.PreFilterMessage(ref back);
-				Assert.True(Ui.WaitFor(() => Thumbs(form).Count == 20));
+				// The mouse's back button (XBUTTON1), then its forward button, over the thumbnails.
+				foreach (int button in new[] { 1, 2 }) {
+					Message m = Message.Create(Ui.All<ThumbnailControl>(form).Single().Handle, 0x020B, (IntPtr)(button << 16), IntPtr.Zero);
+					main.PreFilterMessage(ref m);
+					Assert.True(Ui.WaitFor(() => Thumbs(form).Count == (button == 1 ? 20 : 3)));
+				}
 				main.Close();
 			});
 		}
@@ -106,28 +94,18 @@ namespace NntpApp.Tests {
 		}
 
 		[Fact]
-		public void FewerThanThreeCharactersAfterTrimmingAreRefusedWithAMessage() {
+		public void FewerThanThreeCharactersAfterTrimmingAreRefusedWithAMessageAndReturnSearchesThree() {
 			Ui.Run(() => {
 				ZalraDor main = new ZalraDor();
 				main.Show();
 				ZalraDorImageSearchForm form = OpenFromMenu(main);
-				string shown = null;
-				Timer timer = new Timer { Interval = 100 };
-				timer.Tick += delegate {
-					Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != main);
-					if (box != null) {
-						shown = box.Text;
-						timer.Stop();
-						box.Close();
-					}
-				};
-				timer.Start();
-				Search(form, "  ab ");
-				timer.Stop();
-				Assert.Equal("Image search", shown);
+				Assert.StartsWith("Image search: ", Ui.ShownMessage(() => Search(form, "  ab ")));
 				Assert.Equal("Image search", form.Parent.Text);
 
-				Search(form, "lak");
+				ComboBox box = Ui.Find<ComboBox>(form, "textBoxSearch");
+				box.Text = "lak";
+				Message key = Message.Create(box.Handle, 0x100, (IntPtr)Keys.Return, IntPtr.Zero);
+				Assert.True(box.PreProcessMessage(ref key));
 				Assert.Equal("lak", form.Parent.Text);
 				Assert.True(Ui.WaitFor(() => Thumbs(form).Count == 20));
 				main.Close();

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using NntpApp.controls;
 using NntpApp.forms;
 using NntpApp.nntp;
-using NntpApp.nntp.zalrador;
 using Xunit;
 
 namespace NntpApp.Tests {
@@ -24,23 +23,6 @@ namespace NntpApp.Tests {
 				Assert.Equal(new[] { "Night Train Orchestra - Live Sessions", "Night Train Orchestra - Studio Takes" },
 					table.Items.Select(t => t.Title).OrderBy(t => t));
 				Assert.Equal("night train", search.Parent.Text);
-				main.Close();
-			});
-		}
-
-		[Fact]
-		public void ReturnInTheImageSearchBoxStartsTheSearch() {
-			Ui.Run(() => {
-				ZalraDor main = new ZalraDor();
-				main.Show();
-				ZalraDorImageSearchForm form = new ZalraDorImageSearchForm();
-				main.AddTab(form, "Image search");
-				ComboBox box = Ui.Find<ComboBox>(form, "textBoxSearch");
-				box.Text = "sunset";
-				Message key = Message.Create(box.Handle, 0x100, (System.IntPtr)Keys.Return, System.IntPtr.Zero);
-				Assert.True(box.PreProcessMessage(ref key));
-				Assert.True(Ui.WaitFor(() => ImageSearchTests.Thumbs(form).Count == 2));
-				Assert.Equal("sunset", form.Parent.Text);
 				main.Close();
 			});
 		}

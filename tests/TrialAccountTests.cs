@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Windows.Forms;
 using NntpApp.forms;
 using NntpApp.nntp.zalrador;
@@ -24,19 +23,7 @@ namespace NntpApp.Tests {
 					mail.Text = "user@example.org";
 					Assert.True(create.Enabled);
 
-					string shown = null;
-					Timer timer = new Timer { Interval = 200 };
-					timer.Tick += delegate {
-						Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != main && f != form);
-						if (box != null) {
-							shown = string.Join("|", Ui.All<Control>(box).Select(c => c.Text)) + "|" + box.Text;
-							timer.Stop();
-							box.Close();
-						}
-					};
-					timer.Start();
-					create.PerformClick();
-					Assert.EndsWith("|Trial account refused", shown);
+					Assert.StartsWith("Trial account refused: ", Ui.ShownMessage(create.PerformClick));
 					Assert.True(create.Enabled);
 					Assert.True(form.Visible);
 				}

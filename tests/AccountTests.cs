@@ -36,7 +36,7 @@ namespace NntpApp.Tests {
 					Assert.Contains("Account.Password=secret\n", config.Replace("\r", ""));
 					Assert.True(Ui.WaitFor(() => Application.OpenForms.OfType<InfoAccountInvalidForm>().Any()));
 					Application.OpenForms.OfType<InfoAccountInvalidForm>().Single().Close();
-					Assert.Equal("Login failed. Please check your login and password.", ZalraDorStatus.Instance.GetStatistics().AccountStatus);
+					Assert.True(Ui.WaitFor(() => ZalraDorStatus.Instance.GetStatistics().AccountStatus == "Login failed. Please check your login and password."));
 				} finally {
 					SetAccount(false);
 				}

@@ -31,9 +31,9 @@ namespace NntpApp.Tests {
 				try {
 					ToolStripMenuItem tools = Ui.All<MenuStrip>(main).First().Items.Cast<ToolStripMenuItem>().First(i => i.Text == "&Tools");
 					tools.DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "&Settings...").PerformClick();
-					string config = File.ReadAllText(Path.Combine(Program.CfgPath, "config.txt"));
-					Assert.Contains("Account.Login=tester\n", config.Replace("\r", ""));
-					Assert.Contains("Account.Password=secret\n", config.Replace("\r", ""));
+					string config = File.ReadAllText(Path.Combine(Program.CfgPath, "config.txt")).Replace("\r", "");
+					Assert.Contains("Account.Login=tester\n", config);
+					Assert.Contains("Account.Password=secret\n", config);
 					Assert.True(Ui.WaitFor(() => Application.OpenForms.OfType<InfoAccountInvalidForm>().Any()));
 					Application.OpenForms.OfType<InfoAccountInvalidForm>().Single().Close();
 					Assert.True(Ui.WaitFor(() => ZalraDorStatus.Instance.GetStatistics().AccountStatus == "Login failed. Please check your login and password."));

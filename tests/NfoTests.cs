@@ -14,7 +14,7 @@ namespace NntpApp.Tests {
 	[Collection("UI")]
 	public class NfoTests {
 		[Fact]
-		public void OpeningAnNfoFileShowsItsArtAndItsGroupLinkOpensTheGroup() {
+		public void OpeningAnNfoFileShowsItsArtItsGroupLinkOpensTheGroupAndAMiddleClickClosesIt() {
 			Ui.Run(() => {
 				ZalraDor main = new ZalraDor();
 				main.Show();
@@ -34,7 +34,11 @@ namespace NntpApp.Tests {
 				Assert.True(Ui.WaitFor(() => (table = Ui.All<Table<Filegroup>>(main).FirstOrDefault()) != null && table.Items.Count > 0));
 				Assert.Equal("alt.binaries.sounds.mp3.demo", table.Parent.Text);
 				Assert.Equal(new[] { "Morning Birds - Field Recordings", "Night Train Orchestra - Live Sessions" }, table.Items.Select(t => t.Title).OrderBy(t => t));
-				nfo.Close();
+				// A middle click closes the viewer on its release, not on its press.
+				Ui.Call(layout, "OnMouseDown", new MouseEventArgs(MouseButtons.Middle, 1, 5, 5, 0));
+				Assert.False(nfo.IsDisposed);
+				Ui.Call(layout, "OnMouseUp", new MouseEventArgs(MouseButtons.Middle, 1, 5, 5, 0));
+				Assert.True(nfo.IsDisposed);
 				main.Close();
 				File.Delete(path);
 			});

@@ -95,7 +95,7 @@ namespace NntpApp.Tests {
 			return shown;
 		}
 
-		private static void Call(Control c, string method, EventArgs e) {
+		public static void Call(Control c, string method, EventArgs e) {
 			typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { e });
 		}
 	}

@@ -310,7 +310,7 @@ namespace NntpApp.controls
 			Column col = ColumnAt(e.X);
 			if (e.Button == MouseButtons.Right && CanChangeSelection && RowAt(e.Y) != -1 && !marked.Contains(RowAt(e.Y)))
 				Select(RowAt(e.Y));
-			if ((e.Button & MouseButtons.Left) == 0 || col == null)
+			if (e.Button != MouseButtons.Left || col == null)
 				return;
 			if (e.Y < HeaderHeight) {
 				if (e.Clicks == 1 && col.CanSort)

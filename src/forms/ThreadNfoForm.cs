@@ -151,6 +151,7 @@ namespace NntpApp.forms
             this.layoutControl.Size = new System.Drawing.Size(816, 630);
             this.layoutControl.TabIndex = 2;
             this.layoutControl.MouseDown += new System.Windows.Forms.MouseEventHandler(this.layoutControl_MouseDown);
+            this.layoutControl.MouseUp += new System.Windows.Forms.MouseEventHandler(this.layoutControl_MouseUp);
             // 
             // ThreadNfoForm
             // 
@@ -272,13 +273,21 @@ namespace NntpApp.forms
 
 
         /// <summary>
-        /// A middle click or a left double click closes the viewer.
+        /// A left double click closes the viewer.
         /// </summary>
         private void layoutControl_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {
-            if ((e.Button & MouseButtons.Middle) != 0)
+            if ((e.Button & MouseButtons.Left) != 0 && e.Clicks == 2)
                 Close();
-            else if ((e.Button & MouseButtons.Left) != 0 && e.Clicks == 2)
+        }
+
+        /// <summary>
+        /// A middle click closes the viewer on the button's release: closed on the press, the window
+        /// would miss the release and leave the button counted as held.
+        /// </summary>
+        private void layoutControl_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
+        {
+            if ((e.Button & MouseButtons.Middle) != 0)
                 Close();
         }
 

@@ -6,7 +6,8 @@ namespace NntpApp.nntp.zalrador {
 
 	/// <summary>
 	/// Asks the service for the account status every ten minutes, and at once after CheckNow, and
-	/// keeps the answer. Until an answer has come, the account counts as not valid.
+	/// keeps the answer. Until an answer has come, the account counts as not valid. Without an
+	/// account, the status bar shows no account text.
 	/// </summary>
 	public class AccountStatusUpdater {
 
@@ -28,7 +29,8 @@ namespace NntpApp.nntp.zalrador {
 						} catch (Exception ex) {
 							AppLog.Log(ex);
 						}
-					}
+					} else
+						ZalraDorStatus.Instance.SetAccountStatus(null);
 					checkNow.WaitOne(10 * 60 * 1000);
 				}
 			});

@@ -119,6 +119,10 @@ namespace NntpApp.forms {
 			WinUtil.InitColors(this);
 		}
 
+		protected override Control SearchBox {
+			get { return comboBoxSearch; }
+		}
+
 		public override string GetSearchText() {
 			return comboBoxSearch.Text;
 		}

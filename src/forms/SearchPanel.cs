@@ -20,10 +20,15 @@ namespace NntpApp.forms {
 		public abstract void SetSearchText(string text);
 
 		/// <summary>
+		/// The box that holds the search text.
+		/// </summary>
+		protected abstract Control SearchBox { get; }
+
+		/// <summary>
 		/// Return in the tab's search box runs the search.
 		/// </summary>
 		protected override bool ProcessDialogKey(Keys keyData) {
-			if (keyData != Keys.Return)
+			if (keyData != Keys.Return || !SearchBox.ContainsFocus)
 				return base.ProcessDialogKey(keyData);
 			CmdStartSearch();
 			return true;

@@ -361,6 +361,10 @@ namespace NntpApp.nntp.zalrador
         {
             textBoxSearch.Focus();
         }
+        protected override Control SearchBox
+        {
+            get { return textBoxSearch; }
+        }
         public override string GetSearchText()
         {
             return textBoxSearch.Text;

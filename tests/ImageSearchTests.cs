@@ -47,11 +47,10 @@ namespace NntpApp.Tests {
 				Assert.Equal(new[] { "lake_shore_18.jpg", "lake_shore_19.jpg", "lake_shore_20.jpg" }, Thumbs(form).Select(th => th.FileName));
 				Assert.True(Ui.Find<Button>(form, "buttonPrevious").Enabled);
 
-				// The mouse's back button (XBUTTON1), then its forward button, over the thumbnails.
-				foreach (int button in new[] { 1, 2 }) {
-					Message m = Message.Create(Ui.All<ThumbnailControl>(form).Single().Handle, 0x020B, (IntPtr)(button << 16), IntPtr.Zero);
-					main.PreFilterMessage(ref m);
-					Assert.True(Ui.WaitFor(() => Thumbs(form).Count == (button == 1 ? 20 : 3)));
+				// The mouse's back button, then its forward button, released over the thumbnails.
+				foreach (MouseButtons button in new[] { MouseButtons.XButton1, MouseButtons.XButton2 }) {
+					Ui.Call(Ui.All<ThumbnailControl>(form).Single(), "OnMouseUp", new MouseEventArgs(button, 1, 20, 20, 0));
+					Assert.True(Ui.WaitFor(() => Thumbs(form).Count == (button == MouseButtons.XButton1 ? 20 : 3)));
 				}
 				main.Close();
 			});
@@ -94,7 +93,7 @@ namespace NntpApp.Tests {
 		}
 
 		[Fact]
-		public void FewerThanThreeCharactersAfterTrimmingAreRefusedWithAMessageAndReturnSearchesThree() {
+		public void FewerThanThreeCharactersAfterTrimmingAreRefusedWithAMessageAndReturnInTheBoxSearchesThree() {
 			Ui.Run(() => {
 				ZalraDor main = new ZalraDor();
 				main.Show();
@@ -104,7 +103,13 @@ namespace NntpApp.Tests {
 
 				ComboBox box = Ui.Find<ComboBox>(form, "textBoxSearch");
 				box.Text = "lak";
-				Message key = Message.Create(box.Handle, 0x100, (IntPtr)Keys.Return, IntPtr.Zero);
+				ThumbnailControl thumbnails = Ui.All<ThumbnailControl>(form).Single();
+				thumbnails.Focus();
+				Message key = Message.Create(thumbnails.Handle, 0x100, (IntPtr)Keys.Return, IntPtr.Zero);
+				thumbnails.PreProcessMessage(ref key);
+				Assert.Equal("Image search", form.Parent.Text);
+				box.Focus();
+				key = Message.Create(box.Handle, 0x100, (IntPtr)Keys.Return, IntPtr.Zero);
 				Assert.True(box.PreProcessMessage(ref key));
 				Assert.Equal("lak", form.Parent.Text);
 				Assert.True(Ui.WaitFor(() => Thumbs(form).Count == 20));

@@ -14,7 +14,7 @@ namespace NntpApp.forms {
 	/// <summary>
 	/// The main window: the menu, the tabs, the disclaimer at the bottom and the status bar.
 	/// </summary>
-	public class ZalraDor : Form, IMessageFilter {
+	public class ZalraDor : Form {
 		public static ZalraDor Instance;
 
 		public static readonly Icon AppIcon = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("NntpApp.resources.images.zalrador.ico"));
@@ -87,14 +87,8 @@ namespace NntpApp.forms {
 			statusTimer.Tick += delegate { UpdateStatus(); };
 			statusTimer.Start();
 
-			HandleCreated += delegate {
-				Application.AddMessageFilter(this);
-				AppEvents.FailedDownload += ShowFailedDownload;
-			};
-			HandleDestroyed += delegate {
-				Application.RemoveMessageFilter(this);
-				AppEvents.FailedDownload -= ShowFailedDownload;
-			};
+			HandleCreated += delegate { AppEvents.FailedDownload += ShowFailedDownload; };
+			HandleDestroyed += delegate { AppEvents.FailedDownload -= ShowFailedDownload; };
 
 			Controls.Add(tabs);
 			Controls.Add(disclaimer);
@@ -157,24 +151,6 @@ namespace NntpApp.forms {
 			int max = ClientSize.Height - menu.Height - statusBar.Height - 100;
 			disclaimer.Height = Math.Max(0, Math.Min(height, max));
 			disclaimer.Visible = disclaimer.Height > 0;
-		}
-
-		/// <summary>
-		/// The mouse's back and forward buttons (WM_XBUTTONDOWN) in this window go to the
-		/// MouseXButtonListener controls of the front tab.
-		/// </summary>
-		public bool PreFilterMessage(ref Message m) {
-			if (m.Msg == 0x020B && tabs.SelectedTab != null && Contains(Control.FromChildHandle(m.HWnd)))
-				PassXButton(tabs.SelectedTab, ((long)m.WParam >> 16 & 0xFFFF) == 1);
-			return false;
-		}
-
-		private static void PassXButton(Control parent, bool isX1) {
-			foreach (Control c in parent.Controls) {
-				if (c is MouseXButtonListener)
-					((MouseXButtonListener)c).OnMouseXButton(isX1, !isX1);
-				PassXButton(c, isX1);
-			}
 		}
 
 		/// <summary>

@@ -79,9 +79,9 @@ namespace NntpApp.nntp.zalrador
 
         private void FetchParts()
         {
-            // LoadedParts is claimed inside the lock before fetching, so concurrent callers never
-            // start a second fetch. A caller arriving during the fetch returns without waiting.
-            // After three failed attempts the flag stays set, so later calls do not try again.
+            // The fetch runs inside the lock, so a caller arriving during it waits for its parts
+            // and never starts a second fetch. After three failed attempts the flag stays set, so
+            // later calls do not try again.
             lock (this)
             {
                 if (LoadedParts)
@@ -95,24 +95,24 @@ namespace NntpApp.nntp.zalrador
                 {
                     return;
                 }
-            }
 
-            // Up to three attempts, each with a new client. The server type is chosen by whether
-            // an account is configured. Errors are reported through AppEvents and the loop
-            // continues.
-            for (int retry = 0; retry < 3; retry++)
-            {
-                using (RpcClient rpcClient = new RpcClient(AppConfig.Instance.IsAccountConfigured() ? RpcClient.ServerType.Search : RpcClient.ServerType.SearchAnonymous))
+                // Up to three attempts, each with a new client. The server type is chosen by
+                // whether an account is configured. Errors are reported through AppEvents and the
+                // loop continues.
+                for (int retry = 0; retry < 3; retry++)
                 {
-                    try
+                    using (RpcClient rpcClient = new RpcClient(AppConfig.Instance.IsAccountConfigured() ? RpcClient.ServerType.Search : RpcClient.ServerType.SearchAnonymous))
                     {
-                        List<ZalraDorPart> parts = rpcClient.GetParts(FileID);
-                        InitMessageIDs(parts);
-                        break;
-                    }
-                    catch (Exception err)
-                    {
-                        AppEvents.Error(err);
+                        try
+                        {
+                            List<ZalraDorPart> parts = rpcClient.GetParts(FileID);
+                            InitMessageIDs(parts);
+                            break;
+                        }
+                        catch (Exception err)
+                        {
+                            AppEvents.Error(err);
+                        }
                     }
                 }
             }
@@ -240,9 +240,10 @@ namespace NntpApp.nntp.zalrador
             w.Write(Complete);
             w.Write(IsUploadFile);
 
-            // only store loaded parts lists
-            w.Write(LoadedParts);
-            if (LoadedParts)
+            // only store loaded parts lists; a list whose fetch failed is fetched again once read
+            bool loaded = LoadedParts && Parts.Count > 0;
+            w.Write(loaded);
+            if (loaded)
             {
                 foreach (int num in Parts.Keys)
                 {

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using NntpApp.controls;
 using NntpApp.forms;
@@ -13,7 +14,8 @@ namespace NntpApp.Tests {
 		public void ProvidersListsTheServersAndADoubleClickTogglesOne() {
 			Ui.Run(() => {
 				new ZalraDor();
-				using (ProviderInfoForm form = new ProviderInfoForm()) {
+				ProviderInfoForm form = new ProviderInfoForm();
+				using (form) {
 					form.Show();
 					TableNewsServer table = Ui.Find<TableNewsServer>(form, "table");
 					Ui.Find<Button>(form, "buttonReload").PerformClick();
@@ -27,6 +29,8 @@ namespace NntpApp.Tests {
 					Ui.Click(table, 60, table.HeaderHeight + 2, 2);
 					Assert.True(NewsServerList.Instance.IsEnabled(server.ID));
 				}
+				// The refresh timer stops with the form.
+				Assert.False(((System.Timers.Timer)typeof(ProviderInfoForm).GetField("timer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Enabled);
 			});
 		}
 	}

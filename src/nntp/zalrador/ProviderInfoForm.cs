@@ -200,6 +200,8 @@ namespace NntpApp.nntp.zalrador
 		{
 			if( disposing )
 			{
+				// The timer is not in components, so it is stopped and released here.
+				timer.Dispose();
 				if(components != null)
 				{
 					components.Dispose();

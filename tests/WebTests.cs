@@ -196,7 +196,7 @@ namespace NntpApp.Tests {
 			Assert.Equal("/filegroup/1001", thread.Location);
 
 			Reply files = Request("/link/" + ZalradorLink.NewFileLink(new long[] { 2001, 2002 }, true));
-			Assert.Equal(200, files.Status);
+			Assert.Equal(404, files.Status);
 			Assert.Null(files.Location);
 		}
 

@@ -126,8 +126,8 @@ namespace NntpApp.forms
             {
                 Add4(els, strPre);
                 // The tags are dropped, and the enclosed text becomes its own element in the
-                // control's font.
-                els.Add(new ElText(layoutControl.Font, strFound));
+                // control's font, bold.
+                els.Add(new ElText(new Font(layoutControl.Font, FontStyle.Bold), strFound));
             }
             Add4(els, str);
         }

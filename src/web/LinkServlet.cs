@@ -12,9 +12,11 @@ internal class LinkServlet : HttpServlet {
     // Assumes the server mapped this servlet to Prefix; the URI must be at least that long or
     // Substring throws.
     var link = ZalradorLink.ParseLink(req.RequestURI.Substring(Prefix.Length));
-    // Only a single thread ID is redirected; any other link gets no status set here.
+    // Only a single thread ID is redirected; any other link is not found.
     if (link != null  &&  link.IsThreadLink  &&  link.IDs.Length == 1) {
       Redirect(res, "/filegroup/" + link.ID);
+    } else {
+      res.SetStatus(404, "Not found");
     }
   }
 

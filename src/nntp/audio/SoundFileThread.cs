@@ -31,9 +31,10 @@ namespace NntpApp.nntp.audio
         private void Run()
         {
             // Closed may already be set before the thread starts; then nothing is opened and
-            // Playing stays true.
+            // Playing turns false.
             if (closed)
             {
+                playing = false;
                 return;
             }
 

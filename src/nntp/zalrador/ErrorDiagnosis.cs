@@ -183,8 +183,8 @@ namespace NntpApp.nntp.zalrador {
                     using (NntpProtocol nntp = new NntpProtocol(nntpServer)) {
                         nntp.SelectGroup("alt.binaries.test", true);
                     }
+                    AddMsg(ErrorType.Success, resources["nntp_success"]);
                 }
-                AddMsg(ErrorType.Success, resources["nntp_success"]);
             } catch (Exception e) {
                 AddMsg(ErrorType.Error, resources["nntp_error", e.Message]);
             }

@@ -362,7 +362,7 @@ namespace NntpApp.nntp.zalrador {
 				listBoxReadDB.Items.Add(curVal);
 			}
 
-			if (selectedIndex != -1) {
+			if (selectedIndex != -1 && selectedIndex < listBoxReadDB.Items.Count) {
 				listBoxReadDB.SelectedIndex = selectedIndex;
 			}
 		}
@@ -499,7 +499,7 @@ namespace NntpApp.nntp.zalrador {
 
 			private void Run() {
 				try {
-					// Any error from connecting or reading is swallowed. The finally block always
+					// Any error from connecting or reading is logged. The finally block always
 					// reports ConnectionClosed, so the buttons reset however the stream ends.
 					using (RpcClient client = new RpcClient(server)) {
 						String version = client.GetServerVersion();
@@ -507,7 +507,8 @@ namespace NntpApp.nntp.zalrador {
 
 						client.GetLog(new RpcClient.LogEntryDlg(AddLogEntry));
 					}
-				} catch {
+				} catch (Exception e) {
+					AppLog.Log(e);
 				} finally {
 					form.ConnectionClosed();
 				}

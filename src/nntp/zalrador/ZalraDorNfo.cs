@@ -51,7 +51,9 @@ namespace NntpApp.nntp.zalrador
 				}
 			}
 			catch(Exception ex) {
-				MessageBox.Show(panel, resources.GetString("error")+" "+ex.Message, resources.GetString("error_title"));
+				NntpApp.util.ThreadUtil.RunInMainThreadWait(panel, delegate() {
+					MessageBox.Show(panel, resources.GetString("error")+" "+ex.Message, resources.GetString("error_title"));
+				});
 			}
 			finally {
 				NntpApp.util.WinUtil.SetBusy(panel, false);

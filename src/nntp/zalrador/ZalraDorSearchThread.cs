@@ -45,9 +45,9 @@ namespace NntpApp.nntp.zalrador {
                             results.Add(article);
 
                             // Partial results go out only when the count is a multiple of fifty,
-                            // e.g. after 50, 100 and 150 hits; a final 37 hits are seen only in
-                            // the finished callback.
-                            if (DoShowResults(results.Count)) {
+                            // e.g. after 50, 100 and 150 hits, and not once cancelled; a final 37
+                            // hits are seen only in the finished callback.
+                            if (DoShowResults(results.Count) && !Cancel) {
                                 // Publishes a copy so the callback gets a snapshot while the
                                 // callback keeps adding to results.
                                 FoundFiles = new List<Article>(results);
@@ -61,7 +61,7 @@ namespace NntpApp.nntp.zalrador {
                         client.SearchFilegroups(SearchQuery, SearchCategory, false, out complete, delegate(Filegroup filegroup) {
                             results.Add(filegroup);
 
-                            if (DoShowResults(results.Count)) {
+                            if (DoShowResults(results.Count) && !Cancel) {
                                 FoundFilesgroups = new List<Filegroup>(results);
                                 onFinished.Invoke(this, false);
                             }

@@ -12,9 +12,10 @@ namespace NntpApp.nntp.zalrador {
 	public class ZalraDorStatus {
 
 
-		public static readonly ZalraDorStatus Instance = new ZalraDorStatus();
-
+		// resources comes first: static fields start in this order, and the constructor reads it.
 		private static readonly XResource resources = new XResource("StatusBar");
+
+		public static readonly ZalraDorStatus Instance = new ZalraDorStatus();
 
 
 		private Statistics statistics = new Statistics();

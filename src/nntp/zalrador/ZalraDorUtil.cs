@@ -231,7 +231,8 @@ namespace NntpApp.nntp.zalrador {
 							_Run(client, name);
 							break;
 						}
-					} catch(Exception) {
+					} catch(Exception e) {
+						AppLog.Log(e);
 						Thread.Sleep(new TimeSpan(0, 0, 30));
 					}
 				}
@@ -347,8 +348,10 @@ namespace NntpApp.nntp.zalrador {
 				client.SplitThread(threadID, fileIDs, name);
 
 				// Clears the moved files locally, only after the split call returned without an
-				// exception.
+				// exception. Articles that were not sent keep theirs.
 				foreach(Article article in articles) {
+					if(!(article is ZalraDorArticle))
+						continue;
 					article.Subject = "";
 					article.Size = 0;
 					article.Author = "";

@@ -8,7 +8,7 @@ namespace obnetro.httpd
 	{
 		public HttpHeader Header = new HttpHeader();
 		public string Status = "200 OK";
-		public Encoding Encoding = Encoding.UTF8;
+		public Encoding Encoding = new UTF8Encoding(false);
 		private bool sentHeader;
 		private Stream stream;
 		private StreamWriter writer;

@@ -29,7 +29,6 @@ namespace NntpApp.web
 		/// Sends the page, in UTF-8 without a byte order mark; the response headers go out first.
 		/// </summary>
 		public void Flush() {
-			Response.Encoding = new UTF8Encoding(false);
 			Response.Writer.Write(output.ToString());
 			output.Length = 0;
 		}

@@ -62,7 +62,7 @@ namespace NntpApp.nntp {
 				return subscribed.Contains(group) ? 0 : 1;
 			}
 
-			public override IComparable Get2(Newsgroup group) {
+			public override IComparable GetSecondary(Newsgroup group) {
 				return group.Name;
 			}
 		}

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace NntpApp.util
 {
 	/// <summary>
-	/// Ascending order by the key from Get, then by the key from Get2 for equal keys. A null key
+	/// Ascending order by the key from Get, then by the key from GetSecondary for equal keys. A null key
 	/// sorts before any other key.
 	/// </summary>
 	public abstract class DelegateComparer<T> : IComparer<T>
@@ -14,14 +14,14 @@ namespace NntpApp.util
 		/// <summary>
 		/// Secondary key; none by default.
 		/// </summary>
-		public virtual IComparable Get2(T item) {
+		public virtual IComparable GetSecondary(T item) {
 			return null;
 		}
 
 		public int Compare(T a, T b) {
 			int result = CompareKeys(Get(a), Get(b));
 			if (result == 0)
-				result = CompareKeys(Get2(a), Get2(b));
+				result = CompareKeys(GetSecondary(a), GetSecondary(b));
 			return result;
 		}
 

@@ -34,7 +34,7 @@ namespace NntpApp.nntp.zalrador {
 			public override IComparable Get(ActionLog log) {
 				return log.Action;
 			}
-			public override IComparable Get2(ActionLog log) {
+			public override IComparable GetSecondary(ActionLog log) {
 				return log.Created;
 			}
 		}
@@ -74,9 +74,9 @@ namespace NntpApp.nntp.zalrador {
 			public override IComparable Get(ActionLog log) {
 				// The long is boxed to IComparable; keys always compare as longs, never as
 				// strings.
-				return (IComparable) log.ThreadID;
+				return log.ThreadID;
 			}
-			public override IComparable Get2(ActionLog log) {
+			public override IComparable GetSecondary(ActionLog log) {
 				return log.Created;
 			}
 		}

@@ -22,38 +22,38 @@ namespace NntpApp.nntp.zalrador {
 		/// Each Sort class supplies its key through Get.
 		/// </summary>
 		public class SortName : DelegateComparer<ZalraDorGroup> {
-			public override IComparable Get(ZalraDorGroup ug) {
-				return ug.Name;
+			public override IComparable Get(ZalraDorGroup group) {
+				return group.Name;
 			}
 		}
 
 		public class SortFiles : DelegateComparer<ZalraDorGroup> {
-			public override IComparable Get(ZalraDorGroup ug) {
-				return ug.NumFiles;
+			public override IComparable Get(ZalraDorGroup group) {
+				return group.NumFiles;
 			}
 		}
 
 		public class SortThreads : DelegateComparer<ZalraDorGroup> {
-			public override IComparable Get(ZalraDorGroup ug) {
-				return ug.NumThreads;
+			public override IComparable Get(ZalraDorGroup group) {
+				return group.NumThreads;
 			}
 		}
 
 		public class SortArticles : DelegateComparer<ZalraDorGroup> {
-			public override IComparable Get(ZalraDorGroup ug) {
-				return ug.NumArticles;
+			public override IComparable Get(ZalraDorGroup group) {
+				return group.NumArticles;
 			}
 		}
 
 		public class SortThumbnails : DelegateComparer<ZalraDorGroup> {
-			public override IComparable Get(ZalraDorGroup ug) {
+			public override IComparable Get(ZalraDorGroup group) {
 				// Groups with thumbnails get 1 and the rest get 0. Only this order also overrides
-				// Get2, returning the article count.
-				return ug.Thumbnails ? 1 : 0;
+				// GetSecondary, returning the article count.
+				return group.Thumbnails ? 1 : 0;
 			}
 
-			public override IComparable Get2(ZalraDorGroup ug) {
-				return ug.NumArticles;
+			public override IComparable GetSecondary(ZalraDorGroup group) {
+				return group.NumArticles;
 			}
 		}
 

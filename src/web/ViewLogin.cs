@@ -12,19 +12,19 @@ namespace NntpApp.web
 			InitContentBox(ctx);
 
 			// Only a path on this server, as for the /cmd/ redirects.
-			string r = ctx.GetParam("r");
-			if (r == null || !r.StartsWith("/") || r.StartsWith("//") || r.StartsWith("/\\"))
-				r = "/";
+			string redirect = ctx.GetParam("r");
+			if (redirect == null || !redirect.StartsWith("/") || redirect.StartsWith("//") || redirect.StartsWith("/\\"))
+				redirect = "/";
 
 			string error = null;
 			if (ctx.IsParam("password")) {
 				if (WebSession.Login(ctx.Response, ctx.GetParam("password")))
-					throw new WebRedirect(r);
+					throw new WebRedirect(redirect);
 				error = ctx.GetResource("Web Login", "wrong_password");
 			}
 
 			Add(tpl.Get("Main"));
-			ctx.Set("r", r);
+			ctx.Set("r", redirect);
 			ctx.Set("error", error);
 			base.Print(ctx);
 		}

@@ -172,10 +172,10 @@ public class ZalraDorServlet : HttpServlet
 
 	private static void ProcessCommand(WebContext ctx)
 	{
-		string WN_CMD = ctx.GetParam("cmd");
-		if(StringUtil.IsEmpty(WN_CMD)) return;
+		string cmd = ctx.GetParam("cmd");
+		if(StringUtil.IsEmpty(cmd)) return;
 
-		if(WN_CMD == "article.download")
+		if(cmd == "article.download")
 		{
 			List<string> idlist = new List<string>(ctx.GetParamList("ID"));
 

@@ -111,25 +111,25 @@ namespace obnetro.httpd
 		public static HttpHeader Parse(string[] lines)
 		{
 			HttpHeader header = new HttpHeader();
-			string added = null;
+			string pending = null;
 			foreach (string line in lines)
 			{
 				// A line starting with a tab continues the previous header and is joined with one
 				// space. A leading tab line with nothing before it is treated as a normal line.
-				if (line.StartsWith("\t") && added != null)
+				if (line.StartsWith("\t") && pending != null)
 				{
-					added = added.Trim() + " " + line.Substring(1).Trim();
+					pending = pending.Trim() + " " + line.Substring(1).Trim();
 					continue;
 				}
-				if (added != null)
+				if (pending != null)
 				{
-					Parse(header, added);
-					added = null;
+					Parse(header, pending);
+					pending = null;
 				}
-				added = line;
+				pending = line;
 			}
-			if (added != null)
-				Parse(header, added);
+			if (pending != null)
+				Parse(header, pending);
 			return header;
 		}
 

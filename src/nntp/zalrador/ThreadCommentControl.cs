@@ -654,9 +654,9 @@ namespace NntpApp.nntp.zalrador
 				return false;
 			}
 			// All earlier comments by the same author count, rated or not. A sixth one is refused.
-			if (GetNumCommentsByUser(comments, newComment) >= 5)
+			if (GetNumCommentsByUser(comments, newComment) >= ZalraDorCommentUtil.MaxCommentsByUser)
 			{
-				MessageBox.Show(this.ParentForm, resources.GetString("numcomments").Replace("{0}", 5.ToString()), resources.GetString("numcomments_title"));
+				MessageBox.Show(this.ParentForm, resources.GetString("numcomments").Replace("{0}", ZalraDorCommentUtil.MaxCommentsByUser.ToString()), resources.GetString("numcomments_title"));
 				return false;
 			}
 			return true;

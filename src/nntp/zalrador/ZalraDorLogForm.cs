@@ -332,7 +332,7 @@ namespace NntpApp.nntp.zalrador {
 
 		private void UpdateReadDatabases(String entry) {
 			int selectedIndex;
-			String line, val;
+			String line;
 
 			selectedIndex = listBoxReadDB.SelectedIndex;
 

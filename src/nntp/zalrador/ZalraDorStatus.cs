@@ -59,10 +59,10 @@ namespace NntpApp.nntp.zalrador {
 
 			// Calculate speed
 
-			long accountType = NntpProtocol.GetBytesReceived(true, false);
-			long classic = NntpProtocol.GetBytesReceived(false, true);
-			long diffNormal = accountType - lastBytesNormal;
-			long diffFlat = classic - lastBytesFlat;
+			long bytesNormal = NntpProtocol.GetBytesReceived(true, false);
+			long bytesFlat = NntpProtocol.GetBytesReceived(false, true);
+			long diffNormal = bytesNormal - lastBytesNormal;
+			long diffFlat = bytesFlat - lastBytesFlat;
 			double ratio = 0;
 			if (diffFlat + diffNormal > 0) {
 				// Share of this tick's bytes that came as flat-rate traffic, from 0 to 1; it stays
@@ -70,8 +70,8 @@ namespace NntpApp.nntp.zalrador {
 				ratio = (double)diffFlat / (diffFlat + diffNormal);
 			}
 			stat.FlatrateRatio = ratio;
-			lastBytesNormal = accountType;
-			lastBytesFlat = classic;
+			lastBytesNormal = bytesNormal;
+			lastBytesFlat = bytesFlat;
 
 			long bytes = SpeedLimitController.Instance.GetTotalBytes();
 			stat.BytesReceived = bytes;

@@ -75,8 +75,7 @@ namespace NntpApp.nntp.zalrador {
 
 						// Falls back to the first file's subject when neither side had a title.
 						if(thread.Title.IsEmpty() && articles.Count > 0) {
-							string title = articles[0].Subject;
-							thread.Title = title;
+							thread.Title = articles[0].Subject;
 						}						
 					}
 					// The user may have closed the tab during the server call, so it is not
@@ -149,10 +148,9 @@ namespace NntpApp.nntp.zalrador {
 				panel = ZalraDor.Instance;
 			try {
 				if(e is RpcException) {
-					int ecode = ((RpcException)e).ErrorCode;
-					// Error code 12 gets its own dialog, shown even when the panel is already
+					// ErrTrial gets its own dialog, shown even when the panel is already
 					// disposed.
-					if(ecode == 12) {
+					if(((RpcException)e).ErrorCode == RpcException.ErrTrial) {
 						using(InfoMultipleTestAccountForm f = new InfoMultipleTestAccountForm())
 							f.ShowDialog();
 						return;
@@ -218,11 +216,11 @@ namespace NntpApp.nntp.zalrador {
 			/// </summary>
 			public bool Run(string name) {
 				this.name = name;
-				ThreadUtil.StartThread("ZalraDorAction", new ThreadStart(Run_2));
+				ThreadUtil.StartThread("ZalraDorAction", new ThreadStart(RunWithRetries));
 				return true;
 			}
 
-			private void Run_2() {
+			private void RunWithRetries() {
 				// At most 3 tries, with 30 s after each exception, so up to about 90 s in total. A
 				// false result from _Run still ends the loop.
 				for(int i = 0; i < NumRetries; i++) {
@@ -367,11 +365,11 @@ namespace NntpApp.nntp.zalrador {
 			List<long> ids = new List<long>();
 			long threadID = 0;
 			// Only ZalraDorArticle entries are sent. The thread ID is taken from the last of them.
-			foreach(Article a in articles) {
-				if(a is ZalraDorArticle) {
-					ZalraDorArticle ua = (ZalraDorArticle)a;
-					threadID = ua.ThreadID;
-					ids.Add(ua.FileID);
+			foreach(Article article in articles) {
+				if(article is ZalraDorArticle) {
+					ZalraDorArticle zalraDorArticle = (ZalraDorArticle)article;
+					threadID = zalraDorArticle.ThreadID;
+					ids.Add(zalraDorArticle.FileID);
 				}
 			}
 			if(ids.Count == 0 || threadID == 0)

@@ -78,16 +78,16 @@ namespace NntpApp.forms {
             table.RedirectInputToTextbox = TextControlAdapter.New(searchTextControl);
         }
 
-		Image colSubscribed(object obj) {
-			if (subscribed.Contains((Newsgroup)obj)) {
+		Image colSubscribed(Newsgroup group) {
+			if (subscribed.Contains(group)) {
 				return Images.CheckboxOn;
 			} else {
 				return Images.CheckboxOff;
 			}
 		}
 
-		Image colIcon(object obj) {
-			return NntpUtil.GetNewsgroupIcon((Newsgroup)obj);
+		Image colIcon(Newsgroup group) {
+			return NntpUtil.GetNewsgroupIcon(group);
 		}
 
 		Table<Newsgroup>.TextStyle colNewsgroup(Newsgroup group) {
@@ -113,8 +113,8 @@ namespace NntpApp.forms {
 		}
 
         static NntpUtil.GetNewsgroupDlg<Newsgroup> rw;
-        string colArticles(object obj) {
-            return NntpUtil.FormatNewsgroupSize(((Newsgroup)obj).Activity);
+        string colArticles(Newsgroup group) {
+            return NntpUtil.FormatNewsgroupSize(group.Activity);
 		}
 
         protected override void Dispose( bool disposing ) {

@@ -135,13 +135,13 @@ namespace NntpApp.nntp.zalrador
             {
                 return null;
             }
-            double avg = (double)sum / (double)num;
+            double avg = (double)sum / num;
             // 0->1
             // 100->10
             int val = (int)System.Math.Round((avg - 1) * 9 / 4 + 1);
             // show number between 1 and 5
-            int text = (val + 1) / 2;
-            return val + "/10 - " + resources["rating_" + text];
+            int ratingLevel = (val + 1) / 2;
+            return val + "/10 - " + resources["rating_" + ratingLevel];
         }
     }
 }

@@ -141,8 +141,7 @@ namespace NntpApp.nntp.zalrador {
             try {
                 // Only checks that a connection opens; nothing is sent over it.
                 Socket s = SocketFactory.Instance.Connect(server, port, false, 5);
-                Stream netStream = s.GetStream();
-                netStream.Close();
+                s.GetStream().Close();
                 s.Close();
                 AddMsg(ErrorType.Success, resources["success_connectiontest", server, port]);
                 return true;
@@ -156,9 +155,9 @@ namespace NntpApp.nntp.zalrador {
         private bool TestAccountStatus() {
             try {
                 using (RpcClient rpc = new RpcClient()) {
-                    long remainingMB;
-                    bool paidCustomer;
-                    AccountStatusEnum accountStatus = rpc.GetAccountStatus(out remainingMB, out paidCustomer);
+                    long bytesLeft;
+                    bool canRename;
+                    AccountStatusEnum accountStatus = rpc.GetAccountStatus(out bytesLeft, out canRename);
                     ErrorType errorType = ErrorType.Error;
                     // DownloadLimit is shown as a warning but still stops the run, since only OK
                     // returns true.

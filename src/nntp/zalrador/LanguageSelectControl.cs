@@ -89,28 +89,28 @@ namespace NntpApp.nntp.zalrador
         }
         private void AddEN()
         {
-            toolbar.AddItem(null, Images.FlagEN, new EventHandler(delegate(object a, EventArgs b)
+            toolbar.AddItem(null, Images.FlagEN, new EventHandler(delegate(object sender, EventArgs e)
             {
                 SetLanguage(LanguageEN);
             }));
         }
         private void AddDE()
         {
-            toolbar.AddItem(null, Images.FlagDE, new EventHandler(delegate(object a, EventArgs b)
+            toolbar.AddItem(null, Images.FlagDE, new EventHandler(delegate(object sender, EventArgs e)
             {
                 SetLanguage(LanguageDE);
             }));
         }
         private void AddFR()
         {
-            toolbar.AddItem(null, Images.FlagFR, new EventHandler(delegate(object a, EventArgs b)
+            toolbar.AddItem(null, Images.FlagFR, new EventHandler(delegate(object sender, EventArgs e)
             {
                 SetLanguage(LanguageFR);
             }));
         }
         private void AddES()
         {
-            toolbar.AddItem(null, Images.FlagES, new EventHandler(delegate(object a, EventArgs b)
+            toolbar.AddItem(null, Images.FlagES, new EventHandler(delegate(object sender, EventArgs e)
             {
                 SetLanguage(LanguageES);
             }));
@@ -160,9 +160,7 @@ namespace NntpApp.nntp.zalrador
                     clean.Append(cur);
                 }
             }
-            text = clean.ToString();
-            text = language.Name + " " + text;
-            return text;
+            return language.Name + " " + clean.ToString();
         }
 
         private bool IsLanguage(string cur)

@@ -108,10 +108,9 @@ namespace NntpApp.nntp.zalrador
 			return ts;
 		}
 		
-		private string colEnable(object obj) 
+		private string colEnable(NewsServer server) 
 		{
-			NewsServer item = (NewsServer)obj;
-			if( !NewsServerList.Instance.IsEnabled(item.ID) )
+			if( !NewsServerList.Instance.IsEnabled(server.ID) )
 				return "No";
 			else 
 				return "Yes";
@@ -125,9 +124,8 @@ namespace NntpApp.nntp.zalrador
 			
 			return adr[0].Host;
 		}
-		private string colPort(object obj)
+		private string colPort(NewsServer server)
 		{
-			NewsServer server = (NewsServer)obj;
 			List<NewsServer.Address> adr = server.Addresses;
 			if( adr.Count == 0 )
 				return "-";
@@ -135,9 +133,8 @@ namespace NntpApp.nntp.zalrador
 			return adr[0].Port.ToString();
 		}
 		
-		private string colPercent(object obj) 
+		private string colPercent(NewsServer server) 
 		{
-			NewsServer server = (NewsServer)obj;
 			long sum = 0;
 			if(server.UploadServer) sum = sumWeightUpload;
 			else if(server.Flatrate) sum = sumWeightFlat;
@@ -149,9 +146,8 @@ namespace NntpApp.nntp.zalrador
 			return percent+"%";
 		}
 		
-		private string colPercent2(object obj) 
+		private string colPercent2(NewsServer server) 
 		{
-			NewsServer server = (NewsServer)obj;
 			long sum = 0;
 			if(server.UploadServer) sum = sumWeightSpeedUpload;
 			else if(server.Flatrate) sum = sumWeightSpeedFlat;
@@ -161,9 +157,9 @@ namespace NntpApp.nntp.zalrador
 			return percent+"%";
 		}
 		
-		private string colSpeed(object obj) 
+		private string colSpeed(NewsServer server) 
 		{
-			double rate = NewsServerList.Instance.GetSpeed( ((NewsServer)obj).ID );
+			double rate = NewsServerList.Instance.GetSpeed( server.ID );
 			// The rate is treated as bytes per second: times 8, divided by 1000. For example,
 			// 250000 becomes 2000 kbit/s.
 			return Math.Round(rate / 125.0)+" kbit/s";
@@ -186,9 +182,8 @@ namespace NntpApp.nntp.zalrador
 			return ts;
 		}
 		
-		private string colConnections(object obj) 
+		private string colConnections(NewsServer server) 
 		{
-			NewsServer server = (NewsServer)obj;
 			NntpConnectionPool.Statistics stat = NntpConnectionPool.Instance.GetStatistics(server);
 			return stat.ActiveConnections+" / "+stat.AllConnections;
 		}
@@ -367,9 +362,8 @@ namespace NntpApp.nntp.zalrador
 			checkBoxPipelining.Checked = Settings.EnablePipelining;
 		}
 		
-		private void table_DoubleClickItem(object item, int index, string column)
+		private void table_DoubleClickItem(NewsServer server, int index, string column)
 		{
-			NewsServer server = (NewsServer)item;
 			// A double-click on any column toggles the server. The next tick shows the new state.
 			NewsServerList.Instance.SetEnabled(server.ID, !NewsServerList.Instance.IsEnabled(server.ID));
 		}

@@ -98,8 +98,7 @@ namespace NntpApp.nntp.zalrador
 			// on this order.
 			for (int i=5; i >= 1; i--)
 			{
-				string value = resources["rating_"+i];
-				combo.Items.Add(value);
+				combo.Items.Add(resources["rating_"+i]);
 			}
 			combo.SelectedIndex = 0;
 		}

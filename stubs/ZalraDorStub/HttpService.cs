@@ -7,8 +7,8 @@ using System.Text;
 namespace ZalraDorStub
 {
     /// <summary>
-    /// Stands in for the trial-account sign-up web service (port 80), which is not rebuilt:
-    /// every request gets a refusal line.
+    /// Stands in for the trial-account sign-up web service (port 80), which creates no accounts
+    /// here: every request gets a refusal line.
     /// </summary>
     public class HttpService
     {

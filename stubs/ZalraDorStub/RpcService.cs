@@ -9,7 +9,7 @@ namespace ZalraDorStub
 {
     /// <summary>
     /// Stands in for the ZalraDor RPC service (port 443): the anonymous search, edit, thumbnail
-    /// and update methods over the stub data. Accounts are not rebuilt: a connection that signs
+    /// and update methods over the stub data. It holds no accounts: a connection that signs
     /// in gets "2-" (login failed) for every call.
     /// </summary>
     public class RpcService
@@ -353,30 +353,30 @@ namespace ZalraDorStub
             str.GetString();
             int variant = str.GetInt();
 
-            Dictionary<string, string> u = data.Update;
-            int releaseType = int.Parse(u["releaseType"]);
+            Dictionary<string, string> update = data.Update;
+            int releaseType = int.Parse(update["releaseType"]);
             Version current;
-            bool newer = !Version.TryParse(version, out current) || current < Version.Parse(u["version"]);
+            bool newer = !Version.TryParse(version, out current) || current < Version.Parse(update["version"]);
 
             str.SendBool(true);
             str.SendBool(newer && (releaseType == 0 || fetchBeta));
             if (!newer || (releaseType != 0 && !fetchBeta))
                 return;
 
-            str.SendString(u["version"]);
+            str.SendString(update["version"]);
             str.SendInt(releaseType);
-            foreach (KeyValuePair<string, string> kv in u.Where(kv => kv.Key.StartsWith("changes.")))
+            foreach (KeyValuePair<string, string> kv in update.Where(kv => kv.Key.StartsWith("changes.")))
             {
                 str.SendBool(true);
                 str.SendString(kv.Key.Substring("changes.".Length));
                 str.SendString(kv.Value);
             }
             str.SendBool(false);
-            str.SendString(u["url"]);
-            str.SendInt(int.Parse(u["setupSize"]));
-            str.SendString(u["onlyIfOlder"]);
-            str.SendDate(StubData.ParseDate(u["created"]));
-            str.SendDate(StubData.ParseDate(u["modified"]));
+            str.SendString(update["url"]);
+            str.SendInt(int.Parse(update["setupSize"]));
+            str.SendString(update["onlyIfOlder"]);
+            str.SendDate(StubData.ParseDate(update["created"]));
+            str.SendDate(StubData.ParseDate(update["modified"]));
             str.SendInt(variant);
         }
 

@@ -233,12 +233,12 @@ namespace NntpApp.nntp.zalrador
         // ***************************************************************************************
         private string TranslateMessage(string msg)
         {
-            int pos = GetErrorCode(msg);
-            if (pos != -1)
+            int errorCode = GetErrorCode(msg);
+            if (errorCode != -1)
             {
-                string msg2 = resources["err_" + pos];
-                if (msg2 != null)
-                    return msg2;
+                string translated = resources["err_" + errorCode];
+                if (translated != null)
+                    return translated;
             }
 
             return msg;
@@ -314,7 +314,7 @@ namespace NntpApp.nntp.zalrador
             str.SendLong(fileID);
             CheckError();
 
-            int size = str.GetInt();
+            str.GetInt();
             List<ZalraDorPart> parts = new List<ZalraDorPart>();
 
             while (str.GetBool())
@@ -1147,12 +1147,12 @@ namespace NntpApp.nntp.zalrador
                 msg.VoteBanUser = str.GetString();
                 msg.VoteTime = str.GetInt();
 
-                List<ChatMessage> msgh = new List<ChatMessage>();
+                List<ChatMessage> messageHistory = new List<ChatMessage>();
 
                 while (str.GetBool())
-                    msgh.Add(GetChatMessage());
+                    messageHistory.Add(GetChatMessage());
 
-                msg.VoteMessageHistory = msgh.ToArray();
+                msg.VoteMessageHistory = messageHistory.ToArray();
             }
             else if (msg.MessageType == ChatMessage.MessageTypeEnum.Comment)
             {
@@ -1669,8 +1669,7 @@ namespace NntpApp.nntp.zalrador
         {
             Call("watch_get_cfg");
             CheckError();
-            WatchConfig cfg = ReceiveWatchConfig();
-            return cfg;
+            return ReceiveWatchConfig();
         }
 
         // ***************************************************************************************
@@ -1886,12 +1885,10 @@ namespace NntpApp.nntp.zalrador
             SendUpdateClientInfo(mode);
             CheckError();
 
-            bool update = str.GetBool();
-            if (!update)
+            if (!str.GetBool())
                 return null;
 
-            UpdateVersionInfo info = GetUpdateVersionInfo();
-            return info;
+            return GetUpdateVersionInfo();
         }
 
         // ***************************************************************************************
@@ -1948,25 +1945,24 @@ namespace NntpApp.nntp.zalrador
             SendUpdateClientInfo(mode);
             CheckError();
 
-            bool update = str.GetBool();
-            if (!update)
+            if (!str.GetBool())
                 return null;
 
             info = GetUpdateVersionInfo();
 
             if (progress != null) progress(info, 0);
             MemoryStream mem = new MemoryStream();
-            int percentage = 0;
+            int bytesReceived = 0;
 
             while (str.GetBool())
             {
                 byte[] data = str.GetByteArray(1000000);
                 mem.Write(data, 0, data.Length);
-                percentage += data.Length;
+                bytesReceived += data.Length;
 
                 if (progress != null)
                 {
-                    int prog = (int)((long)percentage * 100 / Math.Max(info.SetupSize, 1));
+                    int prog = (int)((long)bytesReceived * 100 / Math.Max(info.SetupSize, 1));
                     prog = Math.Min(prog, 100);
                     progress(info, prog);
                 }
@@ -1993,8 +1989,7 @@ namespace NntpApp.nntp.zalrador
 
             while (str.GetBool())
             {
-                UpdateVersionInfo inf = GetUpdateVersionInfo();
-                versions.Add(inf);
+                versions.Add(GetUpdateVersionInfo());
             }
 
             return versions;

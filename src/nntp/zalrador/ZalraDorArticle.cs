@@ -194,13 +194,13 @@ namespace NntpApp.nntp.zalrador
                                 // init parts
                                 for (int i = 0; i < chunkSize; i++)
                                 {
-                                    ZalraDorArticle part = fetchParts[i];
-                                    List<ZalraDorPart> parts = batchParts[part.FileID];
+                                    ZalraDorArticle article = fetchParts[i];
+                                    List<ZalraDorPart> parts = batchParts[article.FileID];
                                     // A file missing from the batch reply stays unloaded, so
                                     // FetchParts can still load it later.
                                     if (parts != null)
                                     {
-                                        part.InitMessageIDs(parts);
+                                        article.InitMessageIDs(parts);
                                     }
                                 }
 

@@ -80,7 +80,7 @@ namespace NntpApp.forms
 		/// <summary>May return null. The sync object may be necessary for thread-safety using this method!</summary>
 		public List<string> GetAllFiles(bool waitFinished)
 		{
-			return GetAllFiles(waitFinished, TimeSpan.FromMilliseconds(-1));
+			return GetAllFiles(waitFinished, Timeout.InfiniteTimeSpan);
 		}
 
 		/// <summary>May return null. The sync object may be necessary for thread-safety using this method!</summary>

@@ -82,12 +82,12 @@ namespace NntpApp.forms
             // this flag only after ImportNewsgroups returns without error.
             defaultSelected = !AppConfig.Instance.GetBool("NGWizard.Imported", false);
 
-            int off1 = Add(PresetGroupCategory.AllBinary, labelBinary, groupBox1, -2);
-            int off2 = Add(PresetGroupCategory.AllText, labelText, groupBox2, 0);
+            int binaryExtraHeight = Add(PresetGroupCategory.AllBinary, labelBinary, groupBox1, -2);
+            int textExtraHeight = Add(PresetGroupCategory.AllText, labelText, groupBox2, 0);
 
             // Both columns share one form height, so the taller column decides. The group boxes
             // are anchored top and bottom and stretch with the form.
-            Height += Math.Max(off1, off2);
+            Height += Math.Max(binaryExtraHeight, textExtraHeight);
 
             Text = resources.Title;
             resources.Translate(labelInfo, groupBox1, groupBox2);
@@ -104,7 +104,7 @@ namespace NntpApp.forms
         private int Add(PresetGroupCategory[] categories, Label label, GroupBox groupBox, int imgOff)
         {
             int y = label.Top;
-            int offset = 0;
+            int rowCount = 0;
 
             int w;
 
@@ -189,13 +189,13 @@ namespace NntpApp.forms
                 info.Checked = defaultSelected;
 
                 y += label.Height;
-                offset++;
+                rowCount++;
             }
 
             // Extra height beyond the one row the designer layout already holds. With 8 visible
             // rows and a label height of 32 this is 32 * 7 = 224. With no visible rows it is
             // -label.Height.
-            return label.Height * (offset - 1);
+            return label.Height * (rowCount - 1);
         }
 		/// <summary>
 		/// Clean up any resources being used.
@@ -379,11 +379,11 @@ namespace NntpApp.forms
             PresetGroupCategory cat = checkboxToCategory[sender];
             if(cat != null)
             {
-                bool b = ((CheckBox) sender).Checked;
+                bool isChecked = ((CheckBox) sender).Checked;
                 Info info = categoryToInfo[cat];
                 if(info != null)
                 {
-                    info.Checked = b;
+                    info.Checked = isChecked;
                 }
             }
         }

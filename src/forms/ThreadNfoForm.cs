@@ -192,25 +192,25 @@ namespace NntpApp.forms
             return ListUtil.Contains(IgnoredLinks, link);
         }
 
-        int FindLink(string line, int start)
+        int FindLink(string text, int start)
         {
-            if (start >= line.Length)
+            if (start >= text.Length)
                 return -1;
-            int idx = line.IndexOf("http://", start);
-            int idxGroup = line.IndexOf("alt.binaries.", start);
+            int idx = text.IndexOf("http://", start);
+            int idxGroup = text.IndexOf("alt.binaries.", start);
             if (idx == -1 || (idxGroup != -1 && idxGroup < idx))
                 return idxGroup;
             return idx;
         }
 
         // Skip until whitespace character
-        int FindEnd(string line, int idx)
+        int FindEnd(string text, int idx)
         {
-            for (int i = idx; i < line.Length; i++)
-                if (Char.IsWhiteSpace(line, i))
+            for (int i = idx; i < text.Length; i++)
+                if (Char.IsWhiteSpace(text, i))
                     return i;
 
-            return line.Length;
+            return text.Length;
         }
 
         private void listBoxLinks_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)

@@ -61,7 +61,7 @@ namespace NntpApp.forms
 
                 str = RewriteDisclaimer(str);
 
-                Add1(els, str);
+                AddWithLineBreaks(els, str);
             }
 
             layoutControl.AddElements(els);
@@ -87,23 +87,23 @@ namespace NntpApp.forms
         /// Each level sees only the text between the outer markers, so markup must not span a
         /// &lt;br&gt; or a link, and tags inside braces stay part of the link text.
         /// </summary>
-        private void Add1(List<Element> els, string str)
+        private void AddWithLineBreaks(List<Element> els, string str)
         {
             string strPre;
             string strFound;
             while (Find("<br>", null, ref str, out strPre, out strFound))
             {
-                Add2(els, strPre);
+                AddWithLinks(els, strPre);
                 ElNewLine el = new ElNewLine();
                 // ToTextStr is what this element contributes when the layout is turned into plain
                 // text.
                 el.ToTextStr = "\r\n\r\n";
                 els.Add(el);
             }
-            Add2(els, str);
+            AddWithLinks(els, str);
         }
 
-        private void Add2(List<Element> els, string str)
+        private void AddWithLinks(List<Element> els, string str)
         {
             string strPre;
             string strFound;
@@ -111,28 +111,28 @@ namespace NntpApp.forms
             {
                 // An empty char array trims whitespace, so spaces around a link are dropped here.
                 // They are replaced by the spaces in the link's own ToTextStr.
-                Add3(els, strPre.TrimEnd(new char[] { }));
+                AddWithBold(els, strPre.TrimEnd(new char[] { }));
                 AddLink(els, strFound);
                 str = str.TrimStart(new char[] { });
             }
-            Add3(els, str);
+            AddWithBold(els, str);
         }
 
-        private void Add3(List<Element> els, string str)
+        private void AddWithBold(List<Element> els, string str)
         {
             string strPre;
             string strFound;
             while (Find("<b>", "</b>", ref str, out strPre, out strFound))
             {
-                Add4(els, strPre);
+                AddPlainText(els, strPre);
                 // The tags are dropped, and the enclosed text becomes its own element in the
                 // control's font, bold.
                 els.Add(new ElText(new Font(layoutControl.Font, FontStyle.Bold), strFound));
             }
-            Add4(els, str);
+            AddPlainText(els, str);
         }
 
-        private void Add4(List<Element> els, string str)
+        private void AddPlainText(List<Element> els, string str)
         {
             if (str.Length > 0)
                 els.Add(new ElText(layoutControl.Font, str));
@@ -170,22 +170,22 @@ namespace NntpApp.forms
         {
             strPre = null;
             strFound = null;
-            int i1 = str.IndexOf(tagStart);
-            if (i1 == -1)
+            int startIndex = str.IndexOf(tagStart);
+            if (startIndex == -1)
                 return false;
             if (tagEnd == null)
             {
-                strPre = str.Substring(0, i1);
-                str = str.Substring(i1 + tagStart.Length);
+                strPre = str.Substring(0, startIndex);
+                str = str.Substring(startIndex + tagStart.Length);
                 return true;
             }
-            int i2 = str.IndexOf(tagEnd, i1 + 1);
-            if (i2 == -1)
+            int endIndex = str.IndexOf(tagEnd, startIndex + 1);
+            if (endIndex == -1)
                 return false;
 
-            strPre = str.Substring(0, i1);
-            strFound = str.Substring(i1 + tagStart.Length, i2 - (i1 + tagStart.Length));
-            str = str.Substring(i2 + tagEnd.Length);
+            strPre = str.Substring(0, startIndex);
+            strFound = str.Substring(startIndex + tagStart.Length, endIndex - (startIndex + tagStart.Length));
+            str = str.Substring(endIndex + tagEnd.Length);
 
             return true;
         }

@@ -12,7 +12,7 @@ using NntpApp.util;
 namespace NntpApp.controls
 {
 	/// <summary>
-	/// The jobs for the thumbnails selected in a thumbnail view: open their thread's thumbnails or
+	/// The commands for the thumbnails selected in a thumbnail view: open their thread's thumbnails or
 	/// files, download or delete their files.
 	/// </summary>
 	public class ArticleCommands

@@ -30,7 +30,7 @@ namespace NntpApp.forms {
 		}
 
 		/// <summary>
-		/// The jobs for the selected thumbnails.
+		/// The commands for the selected thumbnails.
 		/// </summary>
 		public ArticleCommands ArticleCommands {
 			get { return commands; }

@@ -9,7 +9,7 @@ using NntpApp.util;
 
 namespace NntpApp.nntp {
 	/// <summary>
-	/// Jobs the windows start in the main window.
+	/// Commands the windows start in the main window.
 	/// </summary>
 	public static class AppCommands {
 		private const int MaxThreads = 200;

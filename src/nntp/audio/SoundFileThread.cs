@@ -104,7 +104,7 @@ namespace NntpApp.nntp.audio
             }
         }
 
-        private Org.Mentalis.Multimedia.SoundFile TryOpenFile(string url)
+        private Org.Mentalis.Multimedia.SoundFile TryOpenFile(string path)
         {
             // Five attempts 250 ms apart, so opening gives up after about one second of failures
             // and rethrows the last exception.
@@ -114,7 +114,7 @@ namespace NntpApp.nntp.audio
             {
                 try
                 {
-                    return new Org.Mentalis.Multimedia.SoundFile(url);
+                    return new Org.Mentalis.Multimedia.SoundFile(path);
                 }
                 catch (Exception e)
                 {
@@ -131,7 +131,7 @@ namespace NntpApp.nntp.audio
             return null;
         }
 
-        private void TryPlayFile(Org.Mentalis.Multimedia.SoundFile file)
+        private void TryPlayFile(Org.Mentalis.Multimedia.SoundFile player)
         {
             int tries = 5;
 
@@ -139,7 +139,7 @@ namespace NntpApp.nntp.audio
             {
                 try
                 {
-                    file.Play();
+                    player.Play();
                     break;
                 }
                 catch (Exception e)

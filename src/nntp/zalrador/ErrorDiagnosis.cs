@@ -155,9 +155,9 @@ namespace NntpApp.nntp.zalrador {
         private bool TestAccountStatus() {
             try {
                 using (RpcClient rpc = new RpcClient()) {
-                    long bytesLeft;
-                    bool canRename;
-                    AccountStatusEnum accountStatus = rpc.GetAccountStatus(out bytesLeft, out canRename);
+                    long remainingMB;
+                    bool paidCustomer;
+                    AccountStatusEnum accountStatus = rpc.GetAccountStatus(out remainingMB, out paidCustomer);
                     ErrorType errorType = ErrorType.Error;
                     // DownloadLimit is shown as a warning but still stops the run, since only OK
                     // returns true.
